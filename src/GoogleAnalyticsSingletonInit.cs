@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[RequireComponent(typeof(GoogleAnalyticsV3))]
+public class GoogleAnalyticsSingletonInit : MonoBehaviour
+{
+    void Awake()
+    {
+        AnalyticsSingleton.Init(GetComponent<GoogleAnalyticsV3>());
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Loto
+{
+    public class ButtonViewLabel : MonoBehaviour
+    {
+        public ButtonView Button;
+        public TextMesh TextMesh;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Loto
+{
+    public abstract class ChainedState : State
+    {
+        public abstract string GetPreviousState { get; }
+    }
+}

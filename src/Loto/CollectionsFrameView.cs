@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Loto
+{
+	public class CollectionsFrameView : FrameView
+	{
+		public CollectionsView Collections;
+		public ChestsView Chests;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Loto
+{
+	public class DisconnectGameMenuView : GameMenuView
+	{
+		public TextMesh MessageTextMesh;
+	}
+}

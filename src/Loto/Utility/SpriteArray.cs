@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Loto.Utility
+{
+    public class SpriteArray : ScriptableObject
+    {
+        public Sprite[] sprites;
+    }
+}
