@@ -1,4 +1,5 @@
 using AdDeals;
+using GoogleMobileAds.Api;
 using Loto.Protocols;
 using System;
 using System.Collections;

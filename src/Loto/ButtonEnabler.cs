@@ -1,4 +1,5 @@
 using UnityEngine;
+using GoogleMobileAds.Api;
 
 namespace Loto
 {

@@ -121,7 +121,7 @@ namespace Loto
 		private void PhotonListener_OnAbandonGame ()
 		{
 			Debug.Log ("ABANDON");
-			if (game.CurrentStage != GameState.GameStage.Pending) {
+			if (game.CurrentStage != GameState.GameStage.BeforeStart) {
 				game.Abandon ();
 				CurrentStateName = GameRoomState.StateName;
 
@@ -433,7 +433,7 @@ namespace Loto
 
 		private void startOnlineGame (RemotePlayer player, RemotePlayer[] players, int[] kegs, int[] tickets)
 		{
-			if (game.CurrentStage != GameState.GameStage.Pending)
+			if (game.CurrentStage != GameState.GameStage.BeforeStart)
 				return;
 			
 			Debug.LogFormat("STARTING GAME");

@@ -57,7 +57,7 @@ namespace Loto
             {
                 return;
             }
-            var frame = allStates[StateName].Frame;
+            var frame = ((MenuState)allStates[StateName]).Frame;
             GoToFrame(StateName, frame.TabIndex, frame.Index);
         }
 

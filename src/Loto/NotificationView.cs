@@ -134,6 +134,11 @@ namespace Loto
             Show(message, type, callback, null);
         }
 
+        public void Show(string message, NotificationType type, System.Action callback, System.Action cancelCallback, string okText)
+        {
+            Show(message, type, callback, cancelCallback, okText, null);
+        }
+
         public void Show(string message, NotificationType type, System.Action callback, System.Action cancelCallback)
         {
             // Button labels default to the localized *Ok and *Cancel strings.

@@ -132,7 +132,7 @@ namespace Loto
             int countMoney;
             
             
-            if (NetworkComponent.GetProperty(PhotonNetwork.player.CustomProperties, Network.Property.Key.Player.coins, out countMoney))
+            if (NetworkComponent.GetProperty(PhotonNetwork.player.CustomProperties, (byte)Network.Property.Key.Player.balanceSilver, out countMoney))
             {
                 if (countMoney < Data.Booster.countCoins[(int) booster])
                 {
@@ -156,7 +156,7 @@ namespace Loto
             {
                 boosters.HighlightBonus.WaitAndBlock(0f);
             }
-            var table = NetworkComponent.GetFormatTable(new[] {Network.Property.Key.Booster.booster}, new object[] {(byte) booster});
+            var table = NetworkComponent.GetFormatTable(new[] {(byte)Network.Property.Key.Booster.name}, new object[] {(byte) booster});
             var options = new RaiseEventOptions {TargetActors = new int[1], Encrypt = true};
             PhotonNetwork.RaiseEvent((byte)Module.Event.gameplay, table, true, options);
         }
@@ -172,7 +172,7 @@ namespace Loto
 
             var table = NetworkComponent.GetFormatTable(new[]
                 {
-                    Network.Property.Key.Player.condition
+                    (byte)Network.Property.Key.Player.condition
                 },
                 
                 new object[]
@@ -251,7 +251,7 @@ namespace Loto
             
             ExitGames.Client.Photon.Hashtable table = NetworkComponent.GetFormatTable(new[]
                 {
-                    Network.Property.Key.Player.checkedKegs
+                    (byte)Network.Property.Key.Event.checkedNumbers
                 }, new object[]
                 {
                     myCheckedKegs

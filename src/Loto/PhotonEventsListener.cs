@@ -60,25 +60,25 @@ namespace Loto
             foreach (var pair in table)
             {
                 Debug.LogFormat("Got event: {0}, {1}", pair.Key, pair.Value);
-                if (pair.Key == Key.Event.open)
+                if (pair.Key == (byte)Key.Event.closeRoom)
                 {
                     if (OnOpenRoomEvent != null)
                         OnOpenRoomEvent(!(bool)pair.Value);
                 }
-                else if (pair.Key == Key.Event.kegs)
+                else if (pair.Key == (byte)Key.Event.kegs)
                 {
                     if (OnGotKegs != null)
                         OnGotKegs(((byte[]) pair.Value).Select(x => (int) x).ToArray());
                 }
-                else if (pair.Key == Key.Event.tickets)
+                else if (pair.Key == (byte)Key.Event.tickets)
                 {
                     if (OnGotTickets != null)
                         OnGotTickets(((byte[]) pair.Value).Select(x => (int) x).ToArray());
                 }
-                else if (pair.Key == Key.Event.booster)
+                else if (pair.Key == (byte)Key.Event.booster)
                 {
                     var value = pair.Value as ExitGames.Client.Photon.Hashtable;
-                    Value.Booster booster = (Value.Booster) value[Booster.booster];
+                    Value.Booster booster = (Value.Booster) value[(byte)Key.Booster.name];
                     
                     if (booster != Value.Booster.addTicket)
                     {
@@ -88,52 +88,52 @@ namespace Loto
                     else
                     {
                         if (OnAddedTicket != null)
-                            OnAddedTicket((byte) value[Booster.ticket]);
+                            OnAddedTicket((byte) value[(byte)Key.Booster.ticket]);
                     }
                 }
-                else if (pair.Key == Key.Event.startRank)
+                else if (pair.Key == (byte)Key.Event.startRang)
                 {
                     if (OnGotStartRank != null)
                         OnGotStartRank((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.finishRank)
+                else if (pair.Key == (byte)Key.Event.finishRang)
                 {
                     if (OnGotFinishRank != null)
                         OnGotFinishRank((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.startExp)
+                else if (pair.Key == (byte)Key.Event.startExp)
                 {
                     if (OnGotStartExp != null)
                         OnGotStartExp((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.finishExp)
+                else if (pair.Key == (byte)Key.Event.finishExp)
                 {
                     if (OnGotFinishExp != null)
                         OnGotFinishExp((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.startLevel)
+                else if (pair.Key == (byte)Key.Event.startLevel)
                 {
                     if (OnGotStartLevel != null)
                         OnGotStartLevel((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.expLevel)
+                else if (pair.Key == (byte)Key.Event.expLevels)
                 {
                     var levels = (int[]) pair.Value;
                     Debug.LogFormat("Levels: {0}", string.Join(", ", levels.Select(x => x.ToString()).ToArray()));
                     OnGotExpLevels?.Invoke((int[]) pair.Value);
 
                 }
-                else if (pair.Key == Key.Event.finishLevel)
+                else if (pair.Key == (byte)Key.Event.finishLevel)
                 {
                     if (OnGotFinishLevel != null)
                         OnGotFinishLevel((int) pair.Value);
                 }
-                else if (pair.Key == Key.Event.chests)
+                else if (pair.Key == (byte)Key.Event.chests)
                 {
                     if (OnGotChests != null)
                         OnGotChests((string) pair.Value);
                 }
-                else if (pair.Key == Key.Event.abandon)
+                else if (pair.Key == (byte)Key.Event.gameStatus)
                 {
                     if (OnAbandonGame != null)
                         OnAbandonGame();

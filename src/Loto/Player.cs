@@ -67,7 +67,7 @@ namespace Loto
                         AvatarView.Initialization(player.NickName, Avatar, true);
                     }
                 }
-                else if (avatar == null && NetworkComponent.GetProperty(player.CustomProperties, Key.Player.url, out url) 
+                else if (avatar == null && NetworkComponent.GetProperty(player.CustomProperties, (byte)Key.Player.avatar, out url) 
                                         && !string.IsNullOrEmpty(url))
                 {
                     CoroutineRunner.RunCoroutine(Coroutines.LoadTexture(url, firstLoadTexture));
@@ -88,7 +88,7 @@ namespace Loto
                 
             
             byte ready = 0;
-            NetworkComponent.GetProperty(player.CustomProperties, Key.Player.ready, out ready);
+            NetworkComponent.GetProperty(player.CustomProperties, (byte)Key.Player.ready, out ready);
             Ready = ready == 1;
             
             photonComponent.OnPhotonPlayerPropertiesChangedEvent += OnPhotonPlayerPropertiesChangedEvent;

@@ -1,5 +1,5 @@
 using Loto.Network.Property;
-using Loto.Network.Property.Value;
+using static Loto.Network.Property.Value;
 using UnityEngine;
 
 namespace Loto

@@ -3,11 +3,6 @@ using UnityEngine;
 
 namespace Loto
 {
-    public delegate void OnTimerStartDelegate(int duration);
-    public delegate void OnTimerStepDelegate(int step);
-    public delegate void OnTimerStopDelegate();
-    public delegate void OnTimerFinishDelegate();
-
     public class TimerView : MonoBehaviour, ITimer
     {
 

@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace Loto.Tests
+{
+    // Runs the player as a user would: the server stand-in started once in this process on free loopback ports,
+    // a script of typed commands in, what the game prints and shows out. Frames advance by a fixed step.
+    public static class Harness
+    {
+        static readonly Lazy<GameServer.Server> server = new Lazy<GameServer.Server>(() => GameServer.Server.Start(0, 0));
+
+        public static GameServer.Server Server => server.Value;
+
+        public static string NewData()
+        {
+            return Directory.CreateTempSubdirectory("loto").FullName;
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public static Process Start(string data = null, bool withServer = true, float step = 0.05f)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false
+            };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "player.dll"));
+            info.ArgumentList.Add("--data");
+            info.ArgumentList.Add(data ?? NewData());
+            info.ArgumentList.Add("--server-http");
+            info.ArgumentList.Add((withServer ? Server.HttpPort : FreePort()).ToString());
+            info.ArgumentList.Add("--server-photon");
+            info.ArgumentList.Add((withServer ? Server.PhotonPort : FreePort()).ToString());
+            info.ArgumentList.Add("--step");
+            info.ArgumentList.Add(step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            return Process.Start(info);
+        }
+
+        // Sends the script (one command a line), closes the input and returns all the player printed.
+        public static string Play(string script, string data = null, bool withServer = true, float step = 0.05f)
+        {
+            using var player = Start(data, withServer, step);
+            return Finish(player, script);
+        }
+
+        public static string Finish(Process player, string script, int timeoutSeconds = 240)
+        {
+            var output = new StringBuilder();
+            player.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+            player.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+            player.BeginOutputReadLine();
+            player.BeginErrorReadLine();
+            player.StandardInput.Write(script.Replace("\r", ""));
+            player.StandardInput.Close();
+            if (!player.WaitForExit(timeoutSeconds * 1000))
+            {
+                player.Kill(true);
+            }
+            player.WaitForExit();
+            lock (output)
+            {
+                return output.ToString();
+            }
+        }
+    }
+}
