@@ -11,7 +11,14 @@ namespace Loto.Tests
     // a script of typed commands in, what the game prints and shows out. Frames advance by a fixed step.
     public static class Harness
     {
-        static readonly Lazy<GameServer.Server> server = new Lazy<GameServer.Server>(() => GameServer.Server.Start(0, 0));
+        static readonly Lazy<GameServer.Server> server = new Lazy<GameServer.Server>(() =>
+        {
+            var started = GameServer.Server.Start(0, 0);
+            // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
+            using var client = new System.Net.Http.HttpClient();
+            client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/", new System.Net.Http.StringContent("{\"cmd\":\"warm\"}")).Wait();
+            return started;
+        });
 
         public static GameServer.Server Server => server.Value;
 
@@ -29,7 +36,8 @@ namespace Loto.Tests
             return port;
         }
 
-        public static Process Start(string data = null, bool withServer = true, float step = 0.05f)
+        // httpPort, when given, points the player's account API at that port instead.
+        public static Process Start(string data = null, bool withServer = true, float step = 0.05f, int httpPort = 0)
         {
             var info = new ProcessStartInfo("dotnet")
             {
@@ -42,7 +50,7 @@ namespace Loto.Tests
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(data ?? NewData());
             info.ArgumentList.Add("--server-http");
-            info.ArgumentList.Add((withServer ? Server.HttpPort : FreePort()).ToString());
+            info.ArgumentList.Add((httpPort > 0 ? httpPort : withServer ? Server.HttpPort : FreePort()).ToString());
             info.ArgumentList.Add("--server-photon");
             info.ArgumentList.Add((withServer ? Server.PhotonPort : FreePort()).ToString());
             info.ArgumentList.Add("--step");
@@ -51,9 +59,9 @@ namespace Loto.Tests
         }
 
         // Sends the script (one command a line), closes the input and returns all the player printed.
-        public static string Play(string script, string data = null, bool withServer = true, float step = 0.05f)
+        public static string Play(string script, string data = null, bool withServer = true, float step = 0.05f, int httpPort = 0)
         {
-            using var player = Start(data, withServer, step);
+            using var player = Start(data, withServer, step, httpPort);
             return Finish(player, script);
         }
 

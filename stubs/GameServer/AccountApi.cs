@@ -55,7 +55,18 @@ namespace GameServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(ctx));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Serve(ctx);
+                    }
+                    catch (Exception)
+                    {
+                        // The client went away mid-answer (a player stopped): nothing left to tell it.
+                        ctx.Response.Abort();
+                    }
+                });
             }
         }
 

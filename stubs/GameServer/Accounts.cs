@@ -146,10 +146,10 @@ namespace GameServer
             return a;
         }
 
-        // The device leaves its VK account and gets a new guest account.
-        public static Account Unbind(string uid)
+        // The device leaves its VK account; its next sign-in gets a new guest account (a repeated unbind changes nothing).
+        public static void Unbind(string uid)
         {
-            return byDevice[uid ?? string.Empty] = NewGuest();
+            byDevice.Remove(uid ?? string.Empty);
         }
 
         // Place in the leaderboard by score, from 1.

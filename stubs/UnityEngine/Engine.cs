@@ -242,7 +242,7 @@ namespace UnityEngine
             Collider2D target = null;
             foreach (var go in objects.ToArray())
             {
-                if (go.activeInHierarchy && go.GetComponent<Collider2D>() is Collider2D c && c.enabled)
+                if (go.activeInHierarchy && OnScreen(go) && go.GetComponent<Collider2D>() is Collider2D c && c.enabled)
                 {
                     string path = Path(go);
                     if (go.name == nameOrPath || path == nameOrPath || path.EndsWith("/" + nameOrPath, StringComparison.Ordinal))
@@ -293,7 +293,7 @@ namespace UnityEngine
                 return;
             }
             string path = prefix + go.name;
-            foreach (var c in go.components)
+            foreach (var c in OnScreen(go) ? go.components : new List<Component>())
             {
                 var shown = c.ShowText;
                 if (!string.IsNullOrEmpty(shown))
@@ -309,6 +309,16 @@ namespace UnityEngine
             {
                 Show(child, path + "/", text);
             }
+        }
+
+        // Objects placed farther than this from the origin are off screen (a menu moves the frames it hides there):
+        // show leaves them out and tap does not reach them.
+        const float ScreenExtent = 5000f;
+
+        static bool OnScreen(GameObject go)
+        {
+            var p = go.transform.position;
+            return Math.Abs(p.x) <= ScreenExtent && Math.Abs(p.y) <= ScreenExtent;
         }
 
         static string Path(GameObject go)

@@ -50,5 +50,18 @@ namespace UnityEngine.UI
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        // The layout pass: the active children stacked downwards, 1.5 units apart.
+        void LateUpdate()
+        {
+            float y = 0f;
+            foreach (Transform child in transform)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    child.localPosition = new Vector3(0f, y, 0f);
+                    y -= 1.5f;
+                }
+            }
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace Loto.Protocols
 			public int[] medals = new int[0];
 			public string avatar = string.Empty;
 			public int quest_ver = 0;
-			public int[] exps = new int[0];
+			public int[] exps = new int[2];
 			public int lvl = 0;
 		}
 	}

@@ -140,9 +140,14 @@ namespace com.playGenesis.VkUnityPlugin
             var shaped = new Dictionary<string, object>();
             foreach (string key in new[] { "id", "first_name", "last_name" }.Concat(fields))
             {
-                if (user.ContainsKey(key))
+                object value;
+                if (user.TryGetValue(key, out value))
                 {
-                    shaped[key] = user[key];
+                    // Photos are images on the game's server stand-in, whose address is a setting.
+                    string path = value as string;
+                    shaped[key] = path != null && path.StartsWith("/")
+                        ? IPSettings.BillingAddress + ":" + IPSettings.BillingPort + path
+                        : value;
                 }
             }
             return shaped;
