@@ -12,15 +12,7 @@ namespace Player
             var game = Engine.Build<GameController>("Game").GetComponent<GameController>();
             Engine.Build<DebugSwitchButton>("DebugSwitchButton");
 
-            // Menus rest above the screen (upPoint, inactive) and slide down to the screen's centre.
-            ((Transform)Get(game, "upPoint")).position = new Vector3(0f, 20000f, 0f);
-            ((Transform)Get(game, "downPoint")).position = new Vector3(-2000f, 2000f, 0f);
-            foreach (var menu in new[] { "statistics", "pauseMenu", "onlineFinish", "onlineRoom", "disconnectMenu", "openChestMenu", "instaBuy" })
-            {
-                var go = ((Component)Get(game, menu)).gameObject;
-                go.transform.position = new Vector3(0f, 20000f, 0f);
-                go.SetActive(false);
-            }
+            // The end statistics: a line for the checks, each row, each first row, the difficulty and the total.
             var statistics = (StatisticsMenuView)Get(game, "statistics");
             Set(statistics, "conditions", Many((InfoLineView[])Get(statistics, "conditions"), Loto.Data.Ticket.rows));
             Set(statistics, "firstConditions", Many((InfoLineView[])Get(statistics, "firstConditions"), Loto.Data.Ticket.rows));
@@ -31,6 +23,16 @@ namespace Player
                 {
                     line.textMeshs = Many(line.textMeshs, 3);
                 }
+            }
+
+            // Menus rest above the screen (upPoint, inactive) and slide down to the screen's centre.
+            ((Transform)Get(game, "upPoint")).position = new Vector3(0f, 20000f, 0f);
+            ((Transform)Get(game, "downPoint")).position = new Vector3(-2000f, 2000f, 0f);
+            foreach (var menu in new[] { "statistics", "pauseMenu", "onlineFinish", "onlineRoom", "disconnectMenu", "openChestMenu", "instaBuy" })
+            {
+                var go = ((Component)Get(game, menu)).gameObject;
+                go.transform.position = new Vector3(0f, 20000f, 0f);
+                go.SetActive(false);
             }
 
             // Scores offline, balances and bank online.

@@ -58,8 +58,9 @@ namespace Loto.Tests
         {
             string data = NewPlayer(out string uid);
             var guest = Server(uid);
-            string output = Harness.Play(Guest + "tap ProfileButton\nwait 1\ntap accountButton\nwait 1\ntap AuthorizationFrame/loginButton\nwait 2\nshow\n"
-                + "tap buttonOk\ntap joinGroup1Button\ntap joinGroup2Button\nwait 1\ntap AuthorizationFrame/logoutButton\nwait 2\nshow\n", data);
+            string output = Harness.Play(Guest + "tap ProfileButton\nwait 1\ntap accountButton\nwait 1\ntap AuthorizationFrame/loginButton\nwait 10\nshow\n"
+                + "tap buttonOk\ntap joinGroup1Button\ntap joinGroup2Button\nwait 1\ntap AuthorizationFrame/logoutButton\nwait 10\nshow\n", data);
+            // Joining a group only plays the success sound; the header shows the VK user, then the new guest.
             var names = Texts(output, "MainMenu/NameTextMesh");
             Assert.Equal(new[] { "Ivan Petrov", Server(uid).Name }, names);
             Assert.Equal("Готово! Теперь ваш прогресс в безопасности!", Texts(output, "Notification/notifyText")[0]);
@@ -89,7 +90,7 @@ namespace Loto.Tests
                 Accounts.ByUid(uid).Name = "Second Sasha";
                 Accounts.ByUid(uid).Score = 10000000;
             }
-            string output = Harness.Play(Guest + "tap leaderboardButton\nwait 1\nshow\n", data);
+            string output = Harness.Play(Guest + "tap leaderboardButton\nwait 5\nshow\n", data);
             Assert.Equal(new[] { "Top Toma" }, Texts(output, "LeaderboardFrame/leaders0/name_t"));
             Assert.Equal(new[] { "Second Sasha" }, Texts(output, "LeaderboardFrame/leaders1/name_t"));
             Assert.Equal(new[] { "10000000" }, Texts(output, "LeaderboardFrame/leaders1/score_t"));
@@ -183,6 +184,7 @@ namespace Loto.Tests
         }
     }
 
+    // Runs alone, as the text tests do: the engine and the game's model exist once a process.
     [Collection("TextManager")]
     public class MenuInProcessTests : IClassFixture<InProcessGame>
     {

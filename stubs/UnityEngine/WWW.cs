@@ -20,6 +20,12 @@ namespace UnityEngine
         public WWW(string url, byte[] postData)
         {
             request = Send(url, postData);
+            // With a fixed step game time runs ahead of real time: a request gets up to two real seconds first,
+            // so the game's own time-outs keep their meaning.
+            if (Engine.FixedStep > 0)
+            {
+                ((Task)request).Wait(TimeSpan.FromSeconds(2));
+            }
         }
 
         static async Task<Tuple<byte[], string>> Send(string url, byte[] postData)
