@@ -299,7 +299,7 @@ namespace GameServer
                 player.Peer.Actor = null;
             }
             player.NickName = (string)p[9];
-            Room.Merge(player.Properties, (Hashtable)p[10]);
+            NetworkingPeer.Merge(player.Properties, (Hashtable)p[10]);
             player.Active = true;
             player.Peer = peer;
             peer.Room = room;

@@ -111,7 +111,7 @@ namespace GameServer
         /// <summary>Merges the changes (null removes a key) and tells every active player.</summary>
         public void SetProperties(Hashtable changes)
         {
-            Merge(Properties, changes);
+            NetworkingPeer.Merge(Properties, changes);
             Send(Code.RoomProps, new Dictionary<byte, object> { { 0, changes } }, p => true);
             Changed();
         }
@@ -119,7 +119,7 @@ namespace GameServer
         /// <summary>Merges the changes into the player's properties (null removes a key) and tells every active player.</summary>
         public void SetPlayerProperties(RoomPlayer player, Hashtable changes)
         {
-            Merge(player.Properties, changes);
+            NetworkingPeer.Merge(player.Properties, changes);
             Send(Code.PlayerProps, new Dictionary<byte, object> { { 0, player.ActorId }, { 1, changes } }, p => true);
         }
 
@@ -137,21 +137,6 @@ namespace GameServer
                 if (player.Active && player.Peer != null && to(player))
                 {
                     player.Peer.Send(code, parameters);
-                }
-            }
-        }
-
-        internal static void Merge(Hashtable target, Hashtable changes)
-        {
-            foreach (var pair in (Dictionary<object, object>)changes)
-            {
-                if (pair.Value == null)
-                {
-                    target.Remove(pair.Key);
-                }
-                else
-                {
-                    target[pair.Key] = pair.Value;
                 }
             }
         }
