@@ -10,7 +10,17 @@ namespace Player
         {
             Engine.Build<GameSoundManager>("GameSounds");
             var game = Engine.Build<GameController>("Game").GetComponent<GameController>();
-            Engine.Build<DebugSwitchButton>("DebugSwitchButton");
+            var debug = Engine.Build<DebugSwitchButton>("DebugSwitchButton").GetComponent<DebugSwitchButton>();
+
+            // The buttons' faces; the pause button's label turns to Exit when the game ends.
+            var pause = (ButtonViewLabel)Get(game, "pauseButton");
+            pause.TextMesh.text = "*Menu";
+            var pauseMenu = (PauseMenuView)Get(game, "pauseMenu");
+            foreach (var button in new[] { pause.Button, debug.Button, (Component)Get(pauseMenu, "ContinueButton"), (Component)Get(pauseMenu, "RestartButton"),
+                (Component)Get(pauseMenu, "exitButton") })
+            {
+                button.gameObject.AddComponent<SpriteRenderer>().sprite = Blank();
+            }
 
             // The end statistics: a line for the checks, each row, each first row, the difficulty and the total.
             var statistics = (StatisticsMenuView)Get(game, "statistics");
@@ -23,6 +33,10 @@ namespace Player
                 {
                     line.textMeshs = Many(line.textMeshs, 3);
                 }
+            }
+            foreach (var button in new[] { "restartButton", "exitButton" })
+            {
+                ((Component)Get(statistics, button)).gameObject.AddComponent<SpriteRenderer>().sprite = Blank();
             }
 
             // Menus rest above the screen (upPoint, inactive) and slide down to the screen's centre.
@@ -78,12 +92,16 @@ namespace Player
             Object.DestroyImmediate(items[0].gameObject);
             items[0] = item;
 
-            // Portrait: tickets in a column, players in a row above; landscape: tickets side by side, players in a column.
+            // The scene is laid out for portrait: tickets in a column, players in a row above; landscape puts tickets side by
+            // side and players in a column.
             var orientation = (GameOrientationChanger)Get(game, "orientationManager");
             Share(orientation, "TicketsScroll", scroll);
             Share(orientation, "HistoryView", history);
-            Share(orientation, "PlayersList", ((GameRoomMenuView)Get(game, "onlineRoom")).PlayersList);
+            var room = (GameRoomMenuView)Get(game, "onlineRoom");
+            Share(orientation, "PlayersList", room.PlayersList);
+            orientation.StartGameText.transform.SetParent(room.transform, true);
             orientation.ScrollRect = new[] { new Rect(-12f, -60f, 24f, 60f), new Rect(-24f, -30f, 48f, 30f) };
+            scroll.rect = orientation.ScrollRect[0];
             orientation.PlayersListRect = new Rect[2];
             orientation.StartGameTextWidth = new float[2];
             orientation.ViewportHandlerSize = new float[2];
@@ -91,10 +109,11 @@ namespace Player
             orientation.Transforms = new TransformWithVals[places.Length];
             for (int i = 0; i < places.Length; i++)
             {
+                places[i].localPosition = new Vector3(-1010f + 4f * i, 20f, 0f);
                 orientation.Transforms[i] = new TransformWithVals(places[i], 2);
-                orientation.Transforms[i].Vals[0].Position = new Vector3(-1010f + 4f * i, 20f, 0f);
                 orientation.Transforms[i].Vals[1].Position = new Vector3(-1040f, 20f - 4f * i, 0f);
             }
+            BuildOnline(game);
         }
     }
 }

@@ -15,7 +15,11 @@ namespace Player
             return 0;
         }
 
-        /// <summary>Applies the command line: --data DIR, --server-http PORT, --server-photon PORT, --step SECONDS.</summary>
+        /// <summary>Seconds between kegs in online games when above zero (--keg-seconds; tests shorten games with the
+        /// server's RoomRules.StepSeconds, which must agree); else the game's own Model.Game.OnlineSettings.speed.</summary>
+        public static float KegSeconds;
+
+        /// <summary>Applies the command line: --data DIR, --server-http PORT, --server-photon PORT, --step SECONDS, --keg-seconds S.</summary>
         public static void Configure(string[] args)
         {
             Engine.DataFolder = Environment.GetEnvironmentVariable("LOTO_DATA") ?? Engine.DataFolder;
@@ -27,6 +31,7 @@ namespace Player
                     case "--server-http": IPSettings.BillingPort = int.Parse(args[i + 1]); break;
                     case "--server-photon": PhotonServerSettings.Port = int.Parse(args[i + 1]); break;
                     case "--step": Engine.FixedStep = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture); break;
+                    case "--keg-seconds": KegSeconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture); break;
                     default: throw new ArgumentException("unknown option " + args[i]);
                 }
             }

@@ -25,7 +25,7 @@ namespace Player
         {
             Engine.Build<LeanTouch>("LeanTouch");
             Engine.Build<ScreenManager>("ScreenManager");
-            Engine.Build<GoogleAnalyticsSingletonInit>("Analytics");
+            Engine.Build("Analytics", typeof(GoogleAnalyticsV3), typeof(GoogleAnalyticsSingletonInit));
             var first = Engine.Build<FirstLoadingController>("FirstLoading").GetComponent<FirstLoadingController>();
             // The loader is a root object: it keeps itself across the load it starts.
             Share(first, "loader", Engine.Build<Loader>("Loader").GetComponent<Loader>());

@@ -36,8 +36,9 @@ namespace Loto.Tests
             return port;
         }
 
-        // httpPort, when given, points the player's account API at that port instead.
-        public static Process Start(string data = null, bool withServer = true, float step = 0.05f, int httpPort = 0)
+        // httpPort and photonPort, when given, point the player at those ports instead; more are further options.
+        public static Process Start(string data = null, bool withServer = true, float step = 0.05f, int httpPort = 0, int photonPort = 0,
+            params string[] more)
         {
             var info = new ProcessStartInfo("dotnet")
             {
@@ -52,9 +53,13 @@ namespace Loto.Tests
             info.ArgumentList.Add("--server-http");
             info.ArgumentList.Add((httpPort > 0 ? httpPort : withServer ? Server.HttpPort : FreePort()).ToString());
             info.ArgumentList.Add("--server-photon");
-            info.ArgumentList.Add((withServer ? Server.PhotonPort : FreePort()).ToString());
+            info.ArgumentList.Add((photonPort > 0 ? photonPort : withServer ? Server.PhotonPort : FreePort()).ToString());
             info.ArgumentList.Add("--step");
             info.ArgumentList.Add(step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            foreach (var option in more)
+            {
+                info.ArgumentList.Add(option);
+            }
             return Process.Start(info);
         }
 

@@ -170,7 +170,7 @@ namespace Loto
         private void setReadyStatus(bool ready)
         {
             Debug.LogFormat("Set ready status {0}", ready);
-            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { 2 }, new object[] { (byte)1 });
+            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { 2 }, new object[] { (byte)(ready ? 1 : 0) });
             PhotonNetwork.SetPlayerCustomProperties(status);
         }
 

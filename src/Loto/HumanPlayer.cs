@@ -226,7 +226,7 @@ namespace Loto
 
         void OnCellPressed(TicketCellView cell, int ticketNum)
         {
-            if (tryCheckNumber(cell.Index, ticketNum, false))
+            if (!ticketModels[ticketNum].cells[cell.Index].isChecked && tryCheckNumber(cell.Index, ticketNum, false))
             {
                 var type = GameProtocol.CheckType.Simple;
                 if (ticketModels[ticketNum].cells[cell.Index].isMissed && CheckMissedBooster)

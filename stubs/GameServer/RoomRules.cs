@@ -200,7 +200,8 @@ namespace GameServer
             }
             s.Phase = Phase.Playing;
             s.StartAt = Now + StartMs;
-            r.SetProperties(Props(Key.Room.timeStart, s.StartAt));
+            // The bank is told again at the close: the game's finish screen learns it only from a change after the room opens.
+            r.SetProperties(Props(Key.Room.timeStart, s.StartAt, Key.Room.bank, s.Bank));
         }
 
         // Back to the room: the game cannot go on. The bank stays for the next game.

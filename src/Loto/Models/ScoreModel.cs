@@ -63,12 +63,12 @@ namespace Loto.Models
 
         public int GetRowScore(int row)
         {
-            return rowMultiplier * row * RowChecks[row - 1];
+            return checkScore * rowMultiplier * row * RowChecks[row - 1];
         }
 
         public int GetFirstRowScore(int row)
         {
-            return firstRowMultiplier * row *
+            return checkScore * firstRowMultiplier * row *
                 rowMultiplier * (FirstChecks[row - 1] ? 1 : 0);
         }
        

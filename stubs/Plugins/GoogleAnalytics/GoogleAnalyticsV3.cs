@@ -12,6 +12,8 @@ public class GoogleAnalyticsV3 : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // The game keeps this one instance (AnalyticsSingleton) for all its scenes.
+        DontDestroyOnLoad(gameObject);
     }
 
     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
