@@ -100,6 +100,8 @@ namespace Player
             var room = (GameRoomMenuView)Get(game, "onlineRoom");
             Share(orientation, "PlayersList", room.PlayersList);
             orientation.StartGameText.transform.SetParent(room.transform, true);
+            Object.DestroyImmediate(orientation.AvatarViews[0].gameObject);
+            orientation.AvatarViews = new AvatarView[0];
             orientation.ScrollRect = new[] { new Rect(-12f, -60f, 24f, 60f), new Rect(-24f, -30f, 48f, 30f) };
             scroll.rect = orientation.ScrollRect[0];
             orientation.PlayersListRect = new Rect[2];

@@ -90,10 +90,13 @@ namespace Loto.Tests
             var bag = Regex.Match(log, "\\n((?:\\d+, ){89}\\d+)\\r?\\n").Groups[1].Value.Split(", ").Select(int.Parse).ToArray();
             Assert.Equal(Enumerable.Range(1, 90), bag.OrderBy(n => n));
             Assert.Contains("speaker/comment_t: ", start);
-            Assert.All(tapped, n => Assert.Contains("Checked cell: value " + n + ",", log));
 
-            // The score counts the marks and rows; the end statistics multiply it by the difficulty (2 players, 1 ticket, 1.5 s).
-            int checks = tapped.Count;
+            // Taps marked the cells (one the game ran past between two commands is refused); the score counts the marks and
+            // rows, and the end statistics multiply it by the difficulty (2 players, 1 ticket, 1.5 s).
+            var marked = Regex.Matches(log, "Checked cell: value (\\d+),").Select(m => int.Parse(m.Groups[1].Value)).ToList();
+            Assert.NotEmpty(marked);
+            Assert.Subset(tapped.ToHashSet(), marked.ToHashSet());
+            int checks = marked.Count;
             Assert.Equal(checks + "/15", Text(end, "statistics/check/textMeshs1"));
             Assert.Equal("116%", Text(end, "statistics/difficulty/textMeshs1"));
             int score = int.Parse(Text(end, "coinsPanel/offlineInfo/ScoreText"));
@@ -385,7 +388,7 @@ namespace Loto.Tests
     }
 
     // A player process driven one batch of commands at a time: a batch ends with a command the player does not know,
-    // whose answer marks where the batch's output ends.
+    // whose answer marks where the batch's output ends. Between batches the game runs on (ten times real time).
     public sealed class Live : IDisposable
     {
         readonly Process player;

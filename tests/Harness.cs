@@ -16,7 +16,9 @@ namespace Loto.Tests
             var started = GameServer.Server.Start(0, 0);
             // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
             using var client = new System.Net.Http.HttpClient();
-            client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/", new System.Net.Http.StringContent("{\"cmd\":\"warm\"}")).Wait();
+            // Off the test's thread: waiting there on the request sometimes never saw the answer.
+            System.Threading.Tasks.Task.Run(() => client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/",
+                new System.Net.Http.StringContent("{\"cmd\":\"warm\"}"))).Wait();
             return started;
         });
 

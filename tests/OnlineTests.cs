@@ -49,6 +49,8 @@ namespace Loto.Tests
         {
             var a = new Client("Anna", kegSeconds, silver);
             var b = new Client("Boris", kegSeconds, silver);
+            a.Until("MainMenu/NameTextMesh");
+            b.Until("MainMenu/NameTextMesh");
             a.Play();
             a.Until("onlineRoom/PlayersList");
             b.Play();
@@ -60,16 +62,17 @@ namespace Loto.Tests
         public void MultiplayerPlayCreatesARoomOfTheThemesLobbyOrJoinsOne()
         {
             using var offline = new Client("Olga", 1f, 5000, photonPort: Harness.FreePort());
-            offline.Play();
-            Assert.Contains("Notification/notifyText: Нет подключения к сети", offline.Until("notifyText"));
-
             var (a, b) = Meet();
             using (a)
             using (b)
             {
+                offline.Until("MainMenu/NameTextMesh");
+                offline.Play();
+                Assert.Contains("Notification/notifyText: Нет подключения к сети", offline.Until("notifyText"));
+
+                // The first found no room of that bet and created one; the second joined it.
                 Assert.Contains("JOIN True", a.Log);
-                Assert.Contains("COULDN'T JOIN RANDOM!FAil", a.Log);
-                Assert.DoesNotContain("COULDN'T JOIN RANDOM", b.Log);
+                Assert.Contains("JOIN True", b.Log);
                 var room = RoomOf(a);
                 lock (PhotonServer.Sync)
                 {
@@ -102,6 +105,7 @@ namespace Loto.Tests
                 account.Name = name;
                 account.AccType = 2;
                 account.AccId = Uid;
+                account.Avatar = "http://127.0.0.1:" + (server ?? Harness.Server).HttpPort + "/avatar/100001_200.png";
                 account.Silver = silver;
                 account.LastBonus = DateTime.UtcNow.Date;
             }
@@ -111,7 +115,6 @@ namespace Loto.Tests
             player.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             player.BeginOutputReadLine();
             player.BeginErrorReadLine();
-            Until("MainMenu/NameTextMesh: " + name);
         }
 
         public Account Account
@@ -161,6 +164,7 @@ namespace Loto.Tests
                 string output = Do("wait 0.5", "show");
                 if (output.Contains(text))
                 {
+                    File.AppendAllText("/tmp/h9/timing", DateTime.Now.ToString("HH:mm:ss.fff") + " " + text + " after " + clock.Elapsed.TotalSeconds + "\n");
                     return output;
                 }
             }

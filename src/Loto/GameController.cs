@@ -558,7 +558,7 @@ namespace Loto
 			System.Collections.Hashtable ht = iTween.Hash (
 				            "position", upPoint.position, 
 				            "time", 0.6f, 
-				            "oncomplete", "slidUp",
+				            "oncomplete", "SlidUp",
 				            "oncompleteparams", obj,
 				            "oncompletetarget", gameObject,
 				            "easetype", iTween.EaseType.easeOutQuint);
@@ -592,7 +592,7 @@ namespace Loto
 			System.Collections.Hashtable ht = iTween.Hash (
 				"position", downPoint.position, 
 				"time", 0.8f, 
-				"oncomplete", "slidDown",
+				"oncomplete", "SlidDown",
 				"oncompleteparams", obj,
 				"oncompletetarget", gameObject,
 				"easetype", iTween.EaseType.easeOutQuint);
