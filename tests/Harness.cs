@@ -11,18 +11,23 @@ namespace Loto.Tests
     // a script of typed commands in, what the game prints and shows out. Frames advance by a fixed step.
     public static class Harness
     {
-        static readonly Lazy<GameServer.Server> server = new Lazy<GameServer.Server>(() =>
-        {
-            var started = GameServer.Server.Start(0, 0);
-            // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
-            using var client = new System.Net.Http.HttpClient();
-            // Off the test's thread: waiting there on the request sometimes never saw the answer.
-            System.Threading.Tasks.Task.Run(() => client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/",
-                new System.Net.Http.StringContent("{\"cmd\":\"warm\"}"))).Wait();
-            return started;
-        });
+        static readonly Lazy<GameServer.Server> server = new Lazy<GameServer.Server>(() => StartServer());
 
         public static GameServer.Server Server => server.Value;
+
+        // A server stand-in started off the test's thread: there its HTTP listener would answer through xunit's
+        // synchronization context, slowly or not at all while the tests' threads wait.
+        public static GameServer.Server StartServer()
+        {
+            return System.Threading.Tasks.Task.Run(() =>
+            {
+                var started = GameServer.Server.Start(0, 0);
+                // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
+                using var client = new System.Net.Http.HttpClient();
+                client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/", new System.Net.Http.StringContent("{\"cmd\":\"warm\"}")).Wait();
+                return started;
+            }).Result;
+        }
 
         public static string NewData()
         {
