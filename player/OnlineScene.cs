@@ -21,6 +21,13 @@ namespace Player
                 ((Component)Get(room, button)).gameObject.AddComponent<SpriteRenderer>().sprite = Blank();
             }
 
+            // The boosters light a ticket's cells: the number just drawn, the numbers gone by unmarked.
+            var cell = Get(Get(game, "firstTicket"), "firstCell");
+            foreach (var light in new[] { "highlightRenderer", "lightMissedRenderer" })
+            {
+                ((SpriteRenderer)Get(cell, light)).sprite = Blank();
+            }
+
             // The finish screen: a card for each row's winner (a line each), and rank, coins, experience and chest.
             var finish = (OnlineFinishMenuView)Get(game, "onlineFinish");
             finish.AvatarFinishViews = InRow(Many(finish.AvatarFinishViews, Loto.Data.Ticket.rows));
@@ -29,6 +36,11 @@ namespace Player
                 Set(card, "Lines", InRow(Many((SpriteRenderer[])Get(card, "Lines"), Loto.Data.Ticket.rows)));
             }
             finish.FinishBonuses = InRow(Many(finish.FinishBonuses, 4));
+
+            // The disconnect menu says so and offers Exit.
+            var disconnect = (DisconnectGameMenuView)Get(game, "disconnectMenu");
+            disconnect.MessageTextMesh.text = "*You have been disconnected";
+            ((Component)Get(disconnect, "exitButton")).gameObject.AddComponent<SpriteRenderer>().sprite = Blank();
 
             // The disconnect menu, the quick-buy frame and the chest menu show where they lie, on screen.
             float x = 3000f;
@@ -42,6 +54,7 @@ namespace Player
             foreach (var kind in new[] { "Silver", "Gold" })
             {
                 var panel = (GameObject)Get(instaBuy, kind.ToLower() + "Panel");
+                panel.AddComponent<SpriteRenderer>().sprite = Blank();
                 var buttons = InRow(Many((ButtonViewUpDownInt[])Get(instaBuy, "buy" + kind + "Buttons"), 4));
                 foreach (var button in buttons)
                 {

@@ -15,18 +15,14 @@ namespace Loto.Tests
 
         public static GameServer.Server Server => server.Value;
 
-        // A server stand-in started off the test's thread: there its HTTP listener would answer through xunit's
-        // synchronization context, slowly or not at all while the tests' threads wait.
+        // A server stand-in on free loopback ports (the shared one above, or another that a test stops).
         public static GameServer.Server StartServer()
         {
-            return System.Threading.Tasks.Task.Run(() =>
-            {
-                var started = GameServer.Server.Start(0, 0);
-                // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
-                using var client = new System.Net.Http.HttpClient();
-                client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/", new System.Net.Http.StringContent("{\"cmd\":\"warm\"}")).Wait();
-                return started;
-            }).Result;
+            var started = GameServer.Server.Start(0, 0);
+            // One request first, so the game's sign-in at start (3 s of game time) meets a warm server.
+            using var client = new System.Net.Http.HttpClient();
+            client.PostAsync("http://127.0.0.1:" + started.HttpPort + "/billing/loto/", new System.Net.Http.StringContent("{\"cmd\":\"warm\"}")).Wait();
+            return started;
         }
 
         public static string NewData()

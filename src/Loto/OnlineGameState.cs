@@ -197,7 +197,7 @@ namespace Loto
         private void OnPhotonPlayerPropertiesChangedEvent(PhotonPlayer player, Hashtable properties)
         {
 
-            if (CurrentStage == GameStage.Finished)
+            if (CurrentStage != GameStage.InProgress)
             {
                 return;
             }

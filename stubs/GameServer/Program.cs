@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the program, `--http 8080 --photon 5055` by default.
+// Stand-in for the game's server: the program, `--http 8080 --photon 5055` by default (`--keg-seconds S` for shorter games).
 using System;
 using System.Threading;
 
@@ -19,6 +19,11 @@ namespace GameServer
                 else if (args[i] == "--photon")
                 {
                     photon = int.Parse(args[i + 1]);
+                }
+                else if (args[i] == "--keg-seconds")
+                {
+                    // Shorter online games; the players are given the same --keg-seconds.
+                    RoomRules.StepSeconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             var server = Server.Start(http, photon);

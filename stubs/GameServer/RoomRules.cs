@@ -211,12 +211,13 @@ namespace GameServer
             s.Tickets.Clear();
             r.IsOpen = true;
             r.IsVisible = true;
+            // The times are cleared first: back in the room, the game takes a start time long past for a bad room and leaves.
+            r.SetProperties(Props(Key.Room.timeClose, 0, Key.Room.timeStart, 0));
             r.RaiseEvent(gameplay, new Dictionary<byte, object>
             {
                 { (byte)Key.Event.closeRoom, false },
                 { (byte)Key.Event.gameStatus, (byte)Value.GameStatus.abandonGame }
             }, null);
-            r.SetProperties(Props(Key.Room.timeClose, 0, Key.Room.timeStart, 0));
         }
 
         static int Drawn(State s)
