@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Xunit;
 
 namespace Loto.Tests
 {
@@ -91,6 +94,85 @@ namespace Loto.Tests
             {
                 return output.ToString();
             }
+        }
+    }
+
+    // A player process driven one batch of commands at a time: a batch ends with a command the player does not know,
+    // whose answer marks where the batch's output ends. Between batches the game runs on (ten times real time).
+    public sealed class Live : IDisposable
+    {
+        readonly Process player;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        readonly System.Text.StringBuilder all = new System.Text.StringBuilder();
+        int batches;
+
+        public readonly string Data;
+
+        public Live(string data) : this(Harness.Start(data), data)
+        {
+        }
+
+        public Live(Process player, string data)
+        {
+            Data = data;
+            this.player = player;
+            player.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            player.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            player.BeginOutputReadLine();
+            player.BeginErrorReadLine();
+        }
+
+        public string Output
+        {
+            get { return all.ToString(); }
+        }
+
+        public string Do(params string[] commands)
+        {
+            string end = "unknown command: end" + ++batches;
+            player.StandardInput.Write(string.Join("\n", commands) + "\nend" + batches + "\n");
+            player.StandardInput.Flush();
+            var batch = new System.Text.StringBuilder();
+            string line;
+            while (lines.TryTake(out line, TimeSpan.FromSeconds(60)) && line != end)
+            {
+                batch.Append(line).Append('\n');
+            }
+            Assert.Equal(end, line);
+            all.Append(batch);
+            return batch.ToString();
+        }
+
+        // Repeats the commands (then a show) until what they print holds that text; returns that output.
+        public string Until(string text, params string[] commands)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                string output = Do(commands.Length > 0 ? commands.Append("show").ToArray() : new[] { "wait 1", "show" });
+                if (output.Contains(text))
+                {
+                    return output;
+                }
+                commands = new[] { "wait 1" };
+            }
+            throw new Xunit.Sdk.XunitException("never shown: " + text);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                player.StandardInput.WriteLine("quit");
+                player.StandardInput.Close();
+            }
+            catch (IOException)
+            {
+            }
+            if (!player.WaitForExit(10000))
+            {
+                player.Kill(true);
+            }
+            player.Dispose();
         }
     }
 }

@@ -431,10 +431,7 @@ namespace Loto.Tests
     // batch at a time.
     public sealed class Client : IDisposable
     {
-        readonly Process player;
-        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
-        readonly StringBuilder all = new StringBuilder();
-        int batches;
+        readonly Live live;
 
         public readonly string Uid = Guid.NewGuid().ToString("N");
 
@@ -452,12 +449,8 @@ namespace Loto.Tests
                 account.Silver = silver;
                 account.LastBonus = DateTime.UtcNow.Date;
             }
-            player = Harness.Start(data, httpPort: server?.HttpPort ?? 0, photonPort: server?.PhotonPort ?? photonPort,
-                more: new[] { "--keg-seconds", kegSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture) });
-            player.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-            player.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-            player.BeginOutputReadLine();
-            player.BeginErrorReadLine();
+            live = new Live(Harness.Start(data, httpPort: server?.HttpPort ?? 0, photonPort: server?.PhotonPort ?? photonPort,
+                more: new[] { "--keg-seconds", kegSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture) }), data);
         }
 
         public Account Account
@@ -473,7 +466,7 @@ namespace Loto.Tests
 
         public string Log
         {
-            get { return all.ToString(); }
+            get { return live.Output; }
         }
 
         // The theme on screen (the first), its multiplayer side, Play.
@@ -484,18 +477,7 @@ namespace Loto.Tests
 
         public string Do(params string[] commands)
         {
-            string end = "unknown command: end" + ++batches;
-            player.StandardInput.Write(string.Join("\n", commands) + "\nend" + batches + "\n");
-            player.StandardInput.Flush();
-            var batch = new StringBuilder();
-            string line;
-            while (lines.TryTake(out line, TimeSpan.FromSeconds(60)) && line != end)
-            {
-                batch.Append(line).Append('\n');
-            }
-            Assert.Equal(end, line);
-            all.Append(batch);
-            return batch.ToString();
+            return live.Do(commands);
         }
 
         // Waits (half a second of game time at a time, for at most 40 real seconds) until the screen or the log holds that
@@ -516,19 +498,7 @@ namespace Loto.Tests
 
         public void Dispose()
         {
-            try
-            {
-                player.StandardInput.WriteLine("quit");
-                player.StandardInput.Close();
-            }
-            catch (IOException)
-            {
-            }
-            if (!player.WaitForExit(10000))
-            {
-                player.Kill(true);
-            }
-            player.Dispose();
+            live.Dispose();
         }
     }
 }
