@@ -52,6 +52,8 @@ public class MicrosoftAdsMediator : IMediatorAd
 
     private void OnAdCompleted(object obj)
     {
+        if (AdClosed != null)
+            AdClosed.Invoke(this, EventArgs.Empty);
     }
 
     private void OnAdError(object obj)
@@ -71,7 +73,7 @@ public class MicrosoftAdsMediator : IMediatorAd
     {
         if (ad == null)
             return;
-        ad.Request(AppId, AdUnitId, AdType.Interstitial);
+        ad.Request(AppId, AdUnitId, AdType);
     }
 
     public bool IsReady()
@@ -84,8 +86,6 @@ public class MicrosoftAdsMediator : IMediatorAd
         if (ad == null || ad.State != InterstitialAdState.Loaded)
             return;
         ad.Show();
-        if (AdClosed != null)
-            AdClosed.Invoke(this, EventArgs.Empty);
     }
 
     public IInterstittialAd GetAd()

@@ -341,6 +341,135 @@ namespace Loto.Tests
             }
         }
 
+        // Frames for that long in real time (the timers measure real time).
+        static void RunFor(int milliseconds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (clock.ElapsedMilliseconds < milliseconds)
+            {
+                Engine.Step();
+                System.Threading.Thread.Sleep(5);
+            }
+            Engine.Step();
+        }
+
+        [Fact]
+        public void TimersCountOnAcrossSyncsRestartFromStepZeroAndARunStartedAnewEndsOnlyAtItsOwnEnd()
+        {
+            var made = new List<GameObject>();
+            try
+            {
+                // The room's countdown: each Sync carries on the count; a second StartTimer replaces the first run.
+                made.Add(Engine.Build<NetworkCountdownTimerComponent>("countdown"));
+                var countdown = made[0].GetComponent<NetworkCountdownTimerComponent>();
+                countdown.StartTimer(PhotonNetwork.ServerTimestamp + 5000, 100);
+                RunFor(350);
+                countdown.Sync();
+                RunFor(350);
+                countdown.Sync();
+                RunFor(350);
+                Assert.InRange(countdown.Step, 8, 11);
+                int finished = 0;
+                countdown.OnFinish += () => finished++;
+                countdown.StartTimer(PhotonNetwork.ServerTimestamp + 200, 50);
+                countdown.StartTimer(PhotonNetwork.ServerTimestamp + 700, 50);
+                RunFor(450);
+                Assert.Equal((0, true), (finished, countdown.IsRunning));
+                RunFor(400);
+                Assert.Equal((1, false), (finished, countdown.IsRunning));
+
+                // The online game's keg timer: a restart counts from step zero again.
+                made.Add(Engine.Build<StopwatchTimerView>("stopwatch"));
+                var stopwatch = made[1].GetComponent<StopwatchTimerView>();
+                stopwatch.Restart(0.02f, 100);
+                stopwatch.Play();
+                System.Threading.Thread.Sleep(100);
+                Assert.True(stopwatch.SyncStep());
+                stopwatch.Restart(0.02f, 100);
+                Assert.Equal(0, stopwatch.CurrentStep);
+            }
+            finally
+            {
+                made.ForEach(UnityEngine.Object.DestroyImmediate);
+            }
+        }
+
+        [Fact]
+        public void APlayerOnTheKeptTicketStartsWithBlankCellsAndTheDestroyedOneMarksNoMore()
+        {
+            var made = new List<GameObject>();
+            try
+            {
+                made.Add(Engine.Build<GameSoundManager>("sounds"));
+                made.Add(Engine.Build<TicketView>("firstTicket"));
+                made.Add(Engine.Build<ScrollView>("ticketsScroll"));
+                var ticket = made[1].GetComponent<TicketView>();
+                var scroll = made[2].GetComponent<ScrollView>();
+                scroll.rect = new Rect(-12f, -60f, 24f, 60f);
+                var item = made[1].AddComponent<ScrollableComponent>();
+                item.GameObject = made[1];
+                var card = new GameObject("card").AddComponent<SpriteRenderer>();
+                card.sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+                card.transform.SetParent(ticket.transform, false);
+                item.Renderer = card;
+                Field<List<ScrollableComponent>>(scroll, "items")[0] = item;
+                LocalPlayer.CheckNumberDelegate drawn = number => true;
+                var marked = new List<string>();
+                made.Add(Engine.Build<AvatarView>("firstAvatar"));
+                var avatar = made[made.Count - 1].GetComponent<AvatarView>();
+                var first = new HumanPlayer(ticket, avatar, scroll, "first");
+                first.OnNumberChecked += (p, n, t) => marked.Add("first");
+                first.Init(new[] { 0 }, drawn, true);
+                Press(ticket.Cells[0]);
+                first.NumberMissed(Ticket.values[0][1]);
+                Assert.Equal((true, true), (ticket.Cells[0].IsChecked, ticket.Cells[1].IsMissed));
+                first.Destroy();
+
+                // The next game's player takes the same ticket view: no mark is left, and only it marks a pressed cell.
+                var next = new HumanPlayer(ticket, avatar, scroll, "next");
+                next.OnNumberChecked += (p, n, t) => marked.Add("next");
+                next.Init(new[] { 0 }, drawn, true);
+                Assert.DoesNotContain(ticket.Cells, c => c.IsChecked || c.IsMissed);
+                Press(ticket.Cells[2]);
+                Assert.Equal(new[] { "first", "next" }, marked);
+                Assert.Equal(1, next.GetCheckedCellsNumber());
+            }
+            finally
+            {
+                made.ForEach(UnityEngine.Object.DestroyImmediate);
+            }
+        }
+
+        [Fact]
+        public void ANewAnnouncementStaysUpItsWholeTimeThoughAnEarlierOnesWaitEnds()
+        {
+            var speakerObject = Engine.Build<SpeakerView>("speaker");
+            float step = Engine.FixedStep;
+            Engine.FixedStep = 0.05f;
+            try
+            {
+                var speaker = speakerObject.GetComponent<SpeakerView>();
+                speaker.Initialization(0.1f, 1f);
+                speaker.AnnounceNewNumber(1);
+                Engine.Wait(0.9f);
+                speaker.AnnounceNewNumber(2);
+                Engine.Wait(0.6f);
+                Assert.Equal(1f, speaker.comment_t.color.a);
+                Engine.Wait(1f);
+                Assert.Equal(0f, speaker.comment_t.color.a);
+            }
+            finally
+            {
+                Engine.FixedStep = step;
+                UnityEngine.Object.DestroyImmediate(speakerObject);
+            }
+        }
+
+        static void Press(TicketCellView cell)
+        {
+            Field<ButtonView>(cell, "button").CallCallback();
+        }
+
         [Fact]
         public void TheScoreAddsChecksRowsAndFirstRowsAndTheDifficultyFactorsIt()
         {

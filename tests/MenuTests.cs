@@ -100,15 +100,19 @@ namespace Loto.Tests
             string other = Device(out _);
             using var waiting = Harness.Start(other);
             var room = Task.Run(() => Harness.Finish(waiting, "wait 8\ntap PlayButton\nwait 200\nquit\n"));
-            string output = Harness.Play("wait 30\nshow\ntap NextButton\ntap NextButton\nwait 1\nshow\ntap PrevButton\nwait 1\nshow\nquit\n", Device(out _));
+            string output = Harness.Play("wait 30\nshow\ntap NextButton\ntap NextButton\nwait 1\nshow\ntap PrevButton\nwait 1\nshow\n"
+                + "tap ThemeSelectFrame/rewardedButton\nwait 1\nshow\nquit\n", Device(out _));
             waiting.Kill(true);
             room.Wait();
             var shows = output.Split("MainMenu/InfoBar/silverCoins_t");
-            Assert.Equal(4, shows.Length);
+            Assert.Equal(5, shows.Length);
             // The selected theme is the one whose panel shows.
             Assert.Matches(@"BetText: 100\n.*PlayersText: [1-9]\n.*ArtRenderer \[sprite\]\n.*Panel \[sprite\]", shows[1]);
             Assert.Matches(@"BetText: 1000\n(.*PlayersText: \d+\n)?.*ArtRenderer \[sprite\]\n.*Panel \[sprite\]", shows[2]);
             Assert.Matches(@"BetText: 500\n(.*PlayersText: \d+\n)?.*ArtRenderer \[sprite\]\n.*Panel \[sprite\]", shows[3]);
+            // The rewarded button leads to the store.
+            Assert.Contains("MainMenu/TabbedStoreFrame/", shows[4]);
+            Assert.DoesNotContain("ThemeSelectFrame", shows[4]);
         }
 
         [Fact]

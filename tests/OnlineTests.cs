@@ -336,6 +336,9 @@ namespace Loto.Tests
                 c.Until("history/keg_0");
                 a.Until("STARTED GAME");
                 Assert.Equal(2, Regex.Matches(a.Log, "STARTED GAME").Count);
+                // Back in the room, each change of the room's properties is taken once.
+                var changes = Regex.Matches(a.Log.Substring(a.Log.IndexOf("ABANDON")), "Properties changed: .*").Select(m => m.Value).ToList();
+                Assert.Equal(changes.Distinct(), changes);
                 lock (PhotonServer.Sync)
                 {
                     Assert.Equal(new[] { a.Uid, c.Uid }, RoomOf(a).Players.Select(p => p.UserId));

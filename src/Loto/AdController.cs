@@ -281,7 +281,7 @@ namespace Loto
 
         public void Show()
         {
-            if (Advertisement.IsReady())
+            if (Advertisement.IsReady(zoneId))
             {
                 Advertisement.Show(zoneId, options);
             }

@@ -44,6 +44,7 @@ namespace Loto
             SpecialFrame.OnLogoutPressed -= AuthorizationFrame_OnLogoutPressed;
             Model.Authorization.VK.OnLoggedVK -= Model_Authorization_VK_OnLoggedVK;
             Model.Authorization.VK.OnLoggedOutVK -= Model_Authorization_VK_OnLoggedOutVK;
+            Model.Authorization.VK.OnJoinVKGroup -= Model_Authorization_VK_OnJoinVKGroup;
         }
         
         private void Model_Authorization_VK_OnLoggedOutVK()
@@ -120,6 +121,7 @@ namespace Loto
         
         private void AuthorizationFrame_OnJoinGroup2Pressed()
         {
+            Model.Authorization.VK.OnJoinVKGroup -= Model_Authorization_VK_OnJoinVKGroup;
             Model.Authorization.VK.OnJoinVKGroup += Model_Authorization_VK_OnJoinVKGroup;
             Model.Authorization.VK.JoinVkGroup(Group2);
         }
@@ -133,6 +135,7 @@ namespace Loto
 
         private void AuthorizationFrame_OnJoinGroup1Pressed()
         {
+            Model.Authorization.VK.OnJoinVKGroup -= Model_Authorization_VK_OnJoinVKGroup;
             Model.Authorization.VK.OnJoinVKGroup += Model_Authorization_VK_OnJoinVKGroup;
             Model.Authorization.VK.JoinVkGroup(Group1);
             

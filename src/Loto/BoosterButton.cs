@@ -37,7 +37,8 @@ namespace Loto
 
         public void Lock()
         {
-            this.enabledBeforeLock = this.GetEnabled();
+            if (!this.locked)
+                this.enabledBeforeLock = this.GetEnabled();
             this.ButtonView.enabled = false;
             this.locked = true;
         }

@@ -67,7 +67,7 @@ namespace Loto
 
 		private void Update()
 		{
-			if (ChestModel.Type == ChestType.None)
+			if (ChestModel == null || ChestModel.Type == ChestType.None)
 				return;
 
 			long s = SecondsRemaining();

@@ -23,6 +23,7 @@ namespace Loto
 			ItemRenderer.sprite = sprite;
 			GlowRenderer.enabled = complete;
 			ItemRenderer.material = complete ? NormalMaterial : SilhouetteMaterial;
+			ItemRenderer.sortingOrder = sorting.Value;
 			if (complete)
 			{
 				CounterMesh.gameObject.SetActive (true);

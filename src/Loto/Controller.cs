@@ -92,6 +92,7 @@ namespace Loto
 
         private void OnDestroy()
         {
+            UnityEngine.SceneManagement.SceneManager.activeSceneChanged -= activeSceneChanged;
             ClearAllStates();
         }
     }

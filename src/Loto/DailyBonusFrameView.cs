@@ -78,6 +78,8 @@ namespace Loto
                     Fields[i].SetState(DailyBonusFieldView.State.Active);
                 }
             }
+            for (int i = lvl + 1; i < Fields.Length; i++)
+                Fields[i].SetState(DailyBonusFieldView.State.Inactive);
         }
 
         public void GetBonus(int lvl)

@@ -79,8 +79,8 @@ namespace Loto
         void Model_Authorization_Billing_OnDailyBonusError(string result)
         {
             disableUpdate = false;
-            UpdateInfo();
             Model.Authorization.Billing.LastResponse.daily_bonus = false;
+            UpdateInfo();
             menu.Blocked = Model.Authorization.Billing.LastResponse.daily_bonus;
         }
     }

@@ -51,6 +51,7 @@ namespace Loto
 
         public void RemoveFriends()
         {
+            StopAllCoroutines();
             for (int i = 0; i < friendFields.Count; i++)
             {
                 GameObject.Destroy(friendFields[i].gameObject);

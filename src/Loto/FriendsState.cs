@@ -39,6 +39,7 @@ namespace Loto {
             SpecialFrame.OnInviteFriend -= Frame_OnInviteFriend;
             Model.Authorization.VK.OnLoggedVK -= Model_Authorization_VK_OnLoggedVK;
             Model.Authorization.VK.OnLoggedOutVK -= Model_Authorization_VK_OnLoggedOutVK;
+            Model.Authorization.VK.OnGotVKFriends -= Model_Authorization_VK_OnGotVKFriends;
         }
 
         void Frame_OnInviteFriend(VKUser obj)

@@ -424,6 +424,7 @@ namespace Loto
 
             photonComponent.OnPhotonPlayerConnectedEvent -= PhotonComponent_OnPhotonPlayerConnectedEvent;
             photonComponent.OnPhotonPlayerDisconnectedEvent -= PhotonComponent_OnPhotonPlayerDisconnectedEvent;
+            photonComponent.OnPhotonCustomRoomPropertiesChangedEvent -= UpdateRoomProperties;
             photonComponent.OnDisconnectedFromPhotonEvent -= PhotonComponent_OnDisconnectedFromPhotonEvent;
 
         }

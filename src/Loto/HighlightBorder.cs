@@ -40,7 +40,7 @@ namespace Loto
 
         private void Update()
         {
-            if (transform.position != to.transform.position + (Vector3)to.BorderRect.position)
+            if (to != null && iTween.Count(gameObject) == 0 && transform.position != to.transform.position + (Vector3)to.BorderRect.position)
             {
                 Move(to, 0, iTween.EaseType.linear);
             }

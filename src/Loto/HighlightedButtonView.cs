@@ -25,7 +25,8 @@ namespace Loto
                 return;
             }
 
-            initialCallback = Button.Callback;
+            if (Button.Callback != callCallback)
+                initialCallback = Button.Callback;
             Button.Initialization(callCallback);
         }
 

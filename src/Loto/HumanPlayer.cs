@@ -91,6 +91,7 @@ namespace Loto
 
         GameProtocol.Ticket[] ticketModels;
         ScrollView ticketsScroll;
+        NetworkComponent photonComponent;
 
         public HumanPlayer(TicketView ticket, AvatarView avatarView, ScrollView ticketsScroll, string name, 
             Sprite Avatar = null, NetworkComponent photonComponent = null, bool scaleDown = false, bool scrollAlreadyContainsTicket = true)
@@ -106,6 +107,7 @@ namespace Loto
             else
                 ticketsScroll.Initialization();
 
+            this.photonComponent = photonComponent;
             if (photonComponent != null)
             {
                 photonComponent.OnDisconnectedFromPhotonEvent += PhotonComponent_OnDisconnectedFromPhotonEvent;
@@ -126,7 +128,7 @@ namespace Loto
         void initTicketViews()
         {
             for (int i = tickets.Length; i < ticketViews.Length; ++i)
-                UnityEngine.Object.Destroy(ticketViews[i]);
+                UnityEngine.Object.Destroy(ticketViews[i].gameObject);
 
             Array.Resize(ref ticketViews, tickets.Length);
 
@@ -135,7 +137,7 @@ namespace Loto
                 if (ticketViews[i] == null)
                     ticketViews[i] = newTicket(tickets[i], i);
                 else
-                    ticketViews[i].Init(Ticket.values[tickets[i]], Ticket.valuesPosition[tickets[i]], i, showEars, 3);
+                    ticketViews[i].Init(Ticket.values[tickets[i]], Ticket.valuesPosition[tickets[i]], i, !scaleDown && showEars, 3);
             }
 
             ticketsScroll.Initialization();
@@ -166,7 +168,7 @@ namespace Loto
             TicketView ticket = UnityEngine.GameObject.Instantiate(ticketViews[0]);
             ticket.Init(Ticket.values[ticketNumber], Ticket.valuesPosition[ticketNumber], ticketIndex, !scaleDown && showEars, 3);
             if (scaleDown)
-                ticket.gameObject.transform.localScale = new Vector3(1, 1, 1);
+                ticket.gameObject.transform.localScale = new Vector3(1, 0.95f, 1);
             ticket.gameObject.name = string.Format("ticket_{0}", ticketIndex);
             ticketsScroll.AddItem(ticket.gameObject.GetComponent<ScrollableComponent>());
             ticket.OnCellPressed += OnCellPressed;
@@ -338,6 +340,12 @@ namespace Loto
             for (int i = 1; i < ticketViews.Length; ++i)
                 GameObject.Destroy(ticketViews[i].gameObject);
             ticketViews[0].gameObject.SetActive(false);
+            ticketViews[0].OnCellPressed -= OnCellPressed;
+            if (photonComponent != null)
+            {
+                photonComponent.OnDisconnectedFromPhotonEvent -= PhotonComponent_OnDisconnectedFromPhotonEvent;
+                photonComponent.OnJoinedRoomEvent -= PhotonComponent_OnJoinedRoomEvent;
+            }
             ticketsScroll.Clear();
             ticketsScroll.AddItem(ticketViews[0].GetComponent<ScrollableComponent>());
             ticketViews = new TicketView[0];

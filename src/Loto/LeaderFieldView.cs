@@ -35,7 +35,8 @@ namespace Loto
 
             if (www.error == null || www.error == string.Empty)
             {
-                avatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+                Texture2D texture = www.texture;
+                avatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             else
             {

@@ -57,6 +57,8 @@ namespace Loto
                 fields[i].Initialization(scores[i]);
                 StartCoroutine(LoadAvatar(i, scores[i].avatar));
             }
+            for (int i = scores.Length; i < fields.Count; i++)
+                Destroy(fields[i].gameObject);
             fields = fields.GetRange(0, scores.Length);
         }
 

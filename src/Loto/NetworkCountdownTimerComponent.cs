@@ -123,7 +123,8 @@ namespace Loto
                 OnStarted(duration);
             }
 
-            // Start timer
+            // Start timer, in place of any earlier run
+            StopAllCoroutines();
             StartCoroutine(Timer(this.endTime));
         }
 
@@ -133,7 +134,7 @@ namespace Loto
         {
             // Carries the count reached so far into startStep so Step continues from it while
             // currentStep counts again from zero.
-            startStep = currentStep;
+            startStep += currentStep;
 
             if (startupStopwatch == null)
             {
@@ -174,7 +175,7 @@ namespace Loto
         public void Stop()
         {
             // Only clears the flag; the coroutine sees it at its next poll, leaves the loop and
-            // raises OnStop.
+            // raises OnStop, unless a StartTimer before that poll replaces the run.
             isRunning = false;
         }
 

@@ -119,7 +119,7 @@ namespace Loto
                 menu.LevelBar.Initialization(startLevel.Value, exp, maxExp);
             }
 
-            if (!animatedLevel && finishExp.HasValue && finishLevel.HasValue && levelInited && animateLevel && expLevels != null)
+            if (!animatedLevel && startExp.HasValue && finishExp.HasValue && finishLevel.HasValue && levelInited && animateLevel && expLevels != null)
             {
                 animatedLevel = true;
                 menu.LevelBar.AnimateProgress(finishExp.Value - startExp.Value, expLevels);

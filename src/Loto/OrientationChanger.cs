@@ -68,7 +68,7 @@ namespace Loto
                     if (Transforms[i].Transform.root.gameObject.scene.name == SceneManagerHelper.ActiveSceneName)
                     {
                         for (int k = i + 1; k < Transforms.Length; k++)
-                            if (Transforms[k].Transform == Transforms[i].Transform)
+                            if (Transforms[k] != null && Transforms[k].Transform == Transforms[i].Transform)
                                 Transforms[k] = null;
 
                         bool move = false;

@@ -33,7 +33,7 @@ namespace Loto
 
         public void Init()
         {
-            if (!inited)
+            if (inited)
             {
                 return;
             }
@@ -44,8 +44,8 @@ namespace Loto
             }
             renderers = new List<SpriteRenderer>();
             BaseRenderer.enabled = false;
-            FillRenderers();
             inited = true;
+            FillRenderers();
         }
 
         public void FillRenderers()

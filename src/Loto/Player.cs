@@ -39,7 +39,7 @@ namespace Loto
         public void InitViews(AvatarView avatarView)
         {
             this.AvatarView = avatarView;
-            this.AvatarView.Initialization(this.player.NickName, this.Avatar, true);
+            this.AvatarView.Initialization(this.player != null ? this.player.NickName : string.Empty, this.Avatar, true);
         }
 
         public void Init(PhotonPlayer player, NetworkComponent photonComponent, Sprite avatar = null, 

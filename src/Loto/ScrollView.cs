@@ -92,7 +92,7 @@ namespace Loto {
 				if (CenterOnly) {
 					item.transform.localPosition = new Vector3(x, 
 						-items[i-1].bounds.extents.y + items[i-1].transform.localPosition.y - ItemsGap - item.bounds.extents.y);
-				} else if (columnWidth + item.bounds.size.x > rect.width) {
+				} else if (columnWidth + item.bounds.size.x + ItemsGap * (i - columnStart + 1) > rect.width) {
 					x = items[columnStart].transform.localPosition.x - items[columnStart].bounds.extents.x + item.bounds.extents.x;
 					item.transform.localPosition = new Vector3(x, 
 						-items[i-1].bounds.extents.y + items[i-1].transform.localPosition.y - ItemsGap - item.bounds.extents.y);

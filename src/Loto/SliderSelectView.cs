@@ -20,12 +20,15 @@ namespace Loto
             }
             set
             {
+                if (init)
+                    buttonsRenderers[selectedNum].enabled = false;
                 selectedNum = value;
 
                 if(!init)
                 {
                     Init();
                 }
+                buttonsRenderers[selectedNum].enabled = true;
 
                 AdjustSlider(Animate);
             }

@@ -30,6 +30,7 @@ namespace Loto {
 		}
 
 		public void Cancel() {
+			StopAllCoroutines();
 			iTween.Stop(gameObject);
 			Hide(true);
 		}
@@ -53,6 +54,7 @@ namespace Loto {
 		}
 
 		private void show(string message, float timeShowed) {
+			StopAllCoroutines();
 			comment_t.text = message;
 			this.timeShowed = timeShowed;
 			Hashtable ht = iTween.Hash("from", colorAlphaComment.a,

@@ -100,6 +100,7 @@ namespace Loto
 
         public void Restart()
         {
+            CurrentStep = 0;
             safeStopwatch.Reset();
             safeStopwatch.Start();
         }

@@ -125,6 +125,7 @@ namespace Loto
 
             showCollectionButton.Initialization(onCollectionClick);
             dailyBonusButton.Initialization(callOnDailyBonusPressed);
+            rewardedButton.Initialization(callOnRewardedPressed);
             UpdateLobbyInfo();
         }
 

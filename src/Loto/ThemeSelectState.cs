@@ -58,6 +58,7 @@ namespace Loto
             Model.Authorization.Billing.OnLoggedBilling -= Model_Authorization_Billing_OnInfoUpdate;
 
             SpecialFrame.CollectionsView.OnItemClick -= Frame_CollectionsView_OnItemClick;
+            SpecialFrame.OnCollectionPressed -= Frame_OnCollectionPressed;
         }
 
         private void Frame_CollectionsView_OnItemClick(int collection, int item)

@@ -61,6 +61,10 @@ namespace Loto
             
             missedRenderer.enabled = false;
 
+            isChecked = false;
+
+            isMissed = false;
+
             Number = number;
 
             Index = index;

@@ -88,6 +88,11 @@ namespace Loto
 
         }
 
+        void OnDestroy()
+        {
+            LeanTouch.OnFingerDown -= OnFingerDown;
+        }
+
         public void OnFingerDown(LeanFinger finger)
         {
             if (ignoreTouch)

@@ -91,6 +91,11 @@ namespace UnityEngine
             }
         }
 
+        public void StopAllCoroutines()
+        {
+            StopAll();
+        }
+
         internal void StopAll()
         {
             foreach (var c in routines.ToArray())

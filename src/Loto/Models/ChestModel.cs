@@ -283,6 +283,7 @@ namespace Loto.Models
 			}
 
 			DequeuePendingChest(chest.Id);
+			chest.InInventory = true;
 			AddToInventory(chest);
 
 			if (successCallback != null)

@@ -63,11 +63,11 @@ namespace Loto.Models
 
 			this.GotAnswer(resultHash);
 
+			this.isSynced = true;
 			if (this.OnSynced != null)
 			{
 				OnSynced(this);
 			}
-			this.isSynced = true;
 			this.Save();
 		}
 	}

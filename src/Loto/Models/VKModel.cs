@@ -62,12 +62,14 @@ namespace Loto.Models
 
 		public void Login()
 		{
+			VkApi.VkApiInstance.LoggedIn -= this.onLoggedIn;
 			VkApi.VkApiInstance.LoggedIn += this.onLoggedIn;
 			VkApi.VkApiInstance.Login();
 		}
 
 		public void Logout()
 		{
+			VkApi.VkApiInstance.LoggedOut -= this.onLoggedOut;
 			VkApi.VkApiInstance.LoggedOut += this.onLoggedOut;
 			VkApi.VkApiInstance.Logout();
 		}
@@ -194,6 +196,10 @@ namespace Loto.Models
 			catch
 			{
 				Debug.Log("GetFriends doesn't work");
+				if (OnGetVKFriendsError != null)
+				{
+					OnGetVKFriendsError(new Error() { error_msg = "GetFriends doesn't work" });
+				}
 			}
 		}
 
@@ -227,8 +233,8 @@ namespace Loto.Models
 			if (user != null)
 			{
 				string url = string.Format("apps.sendRequest?user_id={0}&text={1}&type=invite",
-							   user.id, invitationText);
-				Debug.LogFormat(url);
+							   user.id, System.Uri.EscapeDataString(invitationText));
+				Debug.Log(url);
 				VKRequest subrequest = new VKRequest()
 				{
 					url = url,
@@ -246,7 +252,10 @@ namespace Loto.Models
 		{
 			string userIdTag = "user_id=";
 			int userIdTagPos = url.IndexOf(userIdTag);
-			string user_id_str = url.Substring(userIdTagPos + userIdTag.Length, url.IndexOf('&', userIdTagPos) - userIdTagPos - userIdTag.Length);
+			if (userIdTagPos < 0)
+				return string.Empty;
+			int userIdEnd = url.IndexOf('&', userIdTagPos);
+			string user_id_str = url.Substring(userIdTagPos + userIdTag.Length, (userIdEnd < 0 ? url.Length : userIdEnd) - userIdTagPos - userIdTag.Length);
 			return user_id_str;
 		}
 

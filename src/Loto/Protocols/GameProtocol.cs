@@ -11,7 +11,7 @@ namespace Loto.Protocols
 
         #region Serializable info classes
         [Serializable]
-        public class CellModel : SerializableBase<ConditionInfo>
+        public class CellModel : SerializableBase<CellModel>
         {
             public int index;
             public int value;

@@ -108,6 +108,11 @@ public class iTween : MonoBehaviour
         Launch(target, args, Kind.ValueTo);
     }
 
+    public static int Count(GameObject target)
+    {
+        return running.FindAll(tween => tween.gameObject == target).Count;
+    }
+
     public static void Stop(GameObject target)
     {
         foreach (var tween in running.ToArray())
