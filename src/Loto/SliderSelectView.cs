@@ -70,9 +70,7 @@ namespace Loto
 
         private void buttonClick(int num)
         {
-            buttonsRenderers[SelectedNum].enabled = false;
             SelectedNum = num;
-            buttonsRenderers[SelectedNum].enabled = true;
 
             OnSelectedChanged.SafeInvoke(num);
         }

@@ -93,11 +93,6 @@ namespace UnityEngine
 
         public void StopAllCoroutines()
         {
-            StopAll();
-        }
-
-        internal void StopAll()
-        {
             foreach (var c in routines.ToArray())
             {
                 c.Stop();

@@ -394,7 +394,7 @@ namespace UnityEngine
         {
             foreach (var c in go.components.ToArray())
             {
-                (c as MonoBehaviour)?.StopAll();
+                (c as MonoBehaviour)?.StopAllCoroutines();
                 Disable(c);
             }
             foreach (var child in go.transform.children.ToArray())
@@ -464,7 +464,7 @@ namespace UnityEngine
             {
                 if (!(c is Transform))
                 {
-                    (c as MonoBehaviour)?.StopAll();
+                    (c as MonoBehaviour)?.StopAllCoroutines();
                     Disable(c);
                     if (c.awoken)
                     {
@@ -484,7 +484,7 @@ namespace UnityEngine
         {
             foreach (var c in go.components.ToArray())
             {
-                (c as MonoBehaviour)?.StopAll();
+                (c as MonoBehaviour)?.StopAllCoroutines();
                 if (c.awoken)
                 {
                     Send(c, "OnDestroy");
