@@ -219,7 +219,7 @@ namespace Loto
                         localPlayer.AvatarView.SetState((byte)entry.Value, false);
                     }
                 }
-                else if (key == Network.Property.Key.Player.winingCondition.ToString("D"))
+                else if (key == Network.Property.Key.Player.winningCondition.ToString("D"))
                 {
                     if (localPlayer.AvatarView != null)
                     {

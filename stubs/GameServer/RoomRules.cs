@@ -264,7 +264,7 @@ namespace GameServer
                 if (s.Winners[i] == null)
                 {
                     s.Winners[i] = p.UserId;
-                    r.SetPlayerProperties(p, Props(Key.Player.winingCondition, (byte)i));
+                    r.SetPlayerProperties(p, Props(Key.Player.winningCondition, (byte)i));
                 }
             }
             if (s.Winners[Ticket.rows - 1] != null)

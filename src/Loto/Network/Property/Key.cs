@@ -9,7 +9,7 @@ namespace Loto.Network.Property
             status = 3,
             condition = 4,
 
-            winingCondition = 5,
+            winningCondition = 5,
 
             balanceSilver = 6,
             balanceGold = 7,
