@@ -108,7 +108,7 @@ namespace Loto
 
 		void setReady ()
 		{
-			Hashtable properties = NetworkComponent.GetFormatTable (new byte[]{ 2 }, new object[]{ (byte)OnlineMenuState.ReadyState.Ready });
+			Hashtable properties = NetworkComponent.GetFormatTable (new byte[]{ (byte)Key.Player.ready }, new object[]{ (byte)OnlineMenuState.ReadyState.Ready });
 			PhotonNetwork.SetPlayerCustomProperties (properties);
 		}
 

@@ -139,18 +139,18 @@ namespace Loto
         private void sendStatus()
         {
             Debug.Log("SEND STATUS");
-            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { 3 }, new object[] { (byte)0 });
+            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.status }, new object[] { (byte)0 });
             PhotonNetwork.SetPlayerCustomProperties(status);
 
 
-            Hashtable unnec = NetworkComponent.GetRemoveFormatTable(new byte[] { 4, 5 });
+            Hashtable unnec = NetworkComponent.GetRemoveFormatTable(new byte[] { (byte)Key.Player.condition, (byte)Key.Player.winningCondition });
             PhotonNetwork.SetPlayerCustomProperties(unnec);
         }
 
         private void cancelStatus()
         {
             Debug.Log("CANCEL STATUS");
-            Hashtable status = NetworkComponent.GetRemoveFormatTable(new byte[] { 3 });
+            Hashtable status = NetworkComponent.GetRemoveFormatTable(new byte[] { (byte)Key.Player.status });
             PhotonNetwork.SetPlayerCustomProperties(status);
         }
 
@@ -170,7 +170,7 @@ namespace Loto
         private void setReadyStatus(bool ready)
         {
             Debug.LogFormat("Set ready status {0}", ready);
-            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { 2 }, new object[] { (byte)(ready ? 1 : 0) });
+            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.ready }, new object[] { (byte)(ready ? 1 : 0) });
             PhotonNetwork.SetPlayerCustomProperties(status);
         }
 

@@ -91,7 +91,7 @@ namespace Loto
         {
             PhotonNetwork.playerName = response.username;
             var props = NetworkComponent.GetFormatTable(
-                new byte[] { 6, 7, 8 },
+                new byte[] { (byte)Network.Property.Key.Player.balanceSilver, (byte)Network.Property.Key.Player.balanceGold, (byte)Network.Property.Key.Player.avatar },
                 new object[] { response.balance, response.second_balance, response.avatar });
             PhotonNetwork.AuthValues = new AuthenticationValues(AuthenticationProtocol.GetUID());
             PhotonNetwork.SetPlayerCustomProperties(props);
