@@ -139,7 +139,7 @@ namespace Loto
         private void sendStatus()
         {
             Debug.Log("SEND STATUS");
-            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.status }, new object[] { (byte)0 });
+            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.status }, new object[] { (byte)Value.Status.readyToGame });
             PhotonNetwork.SetPlayerCustomProperties(status);
 
 
@@ -170,7 +170,7 @@ namespace Loto
         private void setReadyStatus(bool ready)
         {
             Debug.LogFormat("Set ready status {0}", ready);
-            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.ready }, new object[] { (byte)(ready ? 1 : 0) });
+            Hashtable status = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.ready }, new object[] { (byte)(ready ? Value.Ready.ready : Value.Ready.unready) });
             PhotonNetwork.SetPlayerCustomProperties(status);
         }
 

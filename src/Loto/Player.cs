@@ -89,7 +89,7 @@ namespace Loto
             
             byte ready = 0;
             NetworkComponent.GetProperty(player.CustomProperties, (byte)Key.Player.ready, out ready);
-            Ready = ready == 1;
+            Ready = ready == (byte)Value.Ready.ready;
             
             photonComponent.OnPhotonPlayerPropertiesChangedEvent += OnPhotonPlayerPropertiesChangedEvent;
             photonComponent.OnPhotonPlayerDisconnectedEvent += OnPhotonPlayerDisconnectedEvent;
@@ -174,7 +174,7 @@ namespace Loto
             
             if (properties.ContainsKey(Key.Player.ready.ToString("D")) && properties[Key.Player.ready.ToString("D")] != null)
             {
-                Ready = (byte) properties[Key.Player.ready.ToString("D")] == 1;
+                Ready = (byte) properties[Key.Player.ready.ToString("D")] == (byte)Value.Ready.ready;
                 CallOnReadyChanged(Ready);
             }
         }
