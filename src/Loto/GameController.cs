@@ -350,11 +350,11 @@ namespace Loto
 
 		private void initBoosterPrices ()
 		{
-			boosters.AutoCheckFiveBonus.PriceText.text = Booster.countCoins [3].ToString ();
-			boosters.AutoCheckOneBonus.PriceText.text = Booster.countCoins [2].ToString ();
-			boosters.BuyTicketPriceText.text = Booster.countCoins [4].ToString ();
-			boosters.CheckMissedBonus.PriceText.text = Booster.countCoins [1].ToString ();
-			boosters.HighlightBonus.PriceText.text = Booster.countCoins [0].ToString ();
+			boosters.AutoCheckFiveBonus.PriceText.text = Booster.countCoins [(int)Value.Booster.autoFiveCheck].ToString ();
+			boosters.AutoCheckOneBonus.PriceText.text = Booster.countCoins [(int)Value.Booster.autoOneCheck].ToString ();
+			boosters.BuyTicketPriceText.text = Booster.countCoins [(int)Value.Booster.addTicket].ToString ();
+			boosters.CheckMissedBonus.PriceText.text = Booster.countCoins [(int)Value.Booster.returnMiss].ToString ();
+			boosters.HighlightBonus.PriceText.text = Booster.countCoins [(int)Value.Booster.torchlight].ToString ();
 		}
 
 		private OnlineGameState initOnlineGame ()
