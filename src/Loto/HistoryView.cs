@@ -97,7 +97,7 @@ namespace Loto
             {
                 this.RightGoal.SetActive(false);
             }
-            this.poolKegs[this.currentPoolIndex].Layer = 5;
+            this.poolKegs[this.currentPoolIndex].Layer = this.frontLayer;
         }
 
         protected void ShowGoal()
@@ -105,7 +105,7 @@ namespace Loto
             if (this.GoalMove == GoalMoveType.Fade && this.started)
             {
                 this.poolKegs[this.getPrevPoolIndex()].IsActive = true;
-                this.poolKegs[this.getPrevPoolIndex()].Layer = 5;
+                this.poolKegs[this.getPrevPoolIndex()].Layer = this.frontLayer;
             }
             this.goal.SetActive(true);
             if (this.GoalMove == GoalMoveType.Open && this.RightGoal != null)

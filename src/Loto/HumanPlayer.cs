@@ -137,7 +137,7 @@ namespace Loto
                 if (ticketViews[i] == null)
                     ticketViews[i] = newTicket(tickets[i], i);
                 else
-                    ticketViews[i].Init(Ticket.values[tickets[i]], Ticket.valuesPosition[tickets[i]], i, !scaleDown && showEars, 3);
+                    ticketViews[i].Init(Ticket.values[tickets[i]], Ticket.valuesPosition[tickets[i]], i, !scaleDown && showEars, Ticket.rows);
             }
 
             ticketsScroll.Initialization();
@@ -166,7 +166,7 @@ namespace Loto
         private TicketView newTicket(int ticketNumber, int ticketIndex)
         {
             TicketView ticket = UnityEngine.GameObject.Instantiate(ticketViews[0]);
-            ticket.Init(Ticket.values[ticketNumber], Ticket.valuesPosition[ticketNumber], ticketIndex, !scaleDown && showEars, 3);
+            ticket.Init(Ticket.values[ticketNumber], Ticket.valuesPosition[ticketNumber], ticketIndex, !scaleDown && showEars, Ticket.rows);
             if (scaleDown)
                 ticket.gameObject.transform.localScale = new Vector3(1, 0.95f, 1);
             ticket.gameObject.name = string.Format("ticket_{0}", ticketIndex);
