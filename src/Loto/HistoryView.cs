@@ -67,7 +67,7 @@ namespace Loto
         {
             for (int i = 0; i < count; i++)
             {
-                KegView f = (KegView)Instantiate(this.prefKeg);
+                KegView f = Instantiate(this.prefKeg);
 
                 f.transform.name = "keg_" + i;
                 f.transform.parent = this.gameObject.transform;

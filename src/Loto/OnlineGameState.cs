@@ -226,7 +226,7 @@ namespace Loto
                         localPlayer.AvatarView.SetState((byte)entry.Value, true);
                     }
 
-                    winners[(int) (byte) entry.Value] = localPlayer;
+                    winners[(byte) entry.Value] = localPlayer;
                     if ((byte) entry.Value == Data.Ticket.rows - 1)
                     {
                         callOnGameFinished();

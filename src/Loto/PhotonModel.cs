@@ -53,7 +53,7 @@ namespace Loto
             DefaultLobby = new TypedLobby("loto", LobbyType.Default);
 
             // Overwrite manual reconnection parameters
-            PhotonNetwork.networkingPeer.TimePingInterval = (int)(2*1750);
+            PhotonNetwork.networkingPeer.TimePingInterval = 2*1750;
             PhotonNetwork.networkingPeer.SentCountAllowance = 7;
             PhotonNetwork.networkingPeer.DisconnectTimeout = 10000;
             PhotonNetwork.networkingPeer.QuickResendAttempts = 1;
