@@ -94,8 +94,7 @@ namespace Loto
                 index++;
             }
 
-            int num = this.rooms.Count;
-            for (int i = num - 1; i >= index; i--)
+            for (int i = this.rooms.Count - 1; i >= index; i--)
             {
                 this.rooms[i].gameObject.SetActive(false);
             }
