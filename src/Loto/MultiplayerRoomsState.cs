@@ -28,9 +28,9 @@ namespace Loto
 
         public MultiplayerRoomsState(MultiplayerRoomsFrameView frame, NetworkComponent photonComponent)
         {
-            frame.OnRewardedButtonPressed += new Action(this.Frame_OnRewardedButtonPressed);
-            frame.OnCreateGamePressed += new Action(this.Frame_OnCreateGamePressed);
-            frame.OnRoomChosen += new Action<RoomInfo>(this.Frame_OnRoomChosen);
+            frame.OnRewardedButtonPressed += this.Frame_OnRewardedButtonPressed;
+            frame.OnCreateGamePressed += this.Frame_OnCreateGamePressed;
+            frame.OnRoomChosen += this.Frame_OnRoomChosen;
             SpecialFrame = frame;
             this.photonComponent = photonComponent;
         }
@@ -38,9 +38,9 @@ namespace Loto
         public override void Dispose()
         {
             base.Dispose();
-            SpecialFrame.OnRewardedButtonPressed -= new Action(this.Frame_OnRewardedButtonPressed);
-            SpecialFrame.OnCreateGamePressed -= new Action(this.Frame_OnCreateGamePressed);
-            SpecialFrame.OnRoomChosen -= new Action<RoomInfo>(this.Frame_OnRoomChosen);
+            SpecialFrame.OnRewardedButtonPressed -= this.Frame_OnRewardedButtonPressed;
+            SpecialFrame.OnCreateGamePressed -= this.Frame_OnCreateGamePressed;
+            SpecialFrame.OnRoomChosen -= this.Frame_OnRoomChosen;
         }
 
         public override void OnEnter(State oldState)
@@ -48,8 +48,8 @@ namespace Loto
             base.OnEnter(oldState);
             SpecialFrame.UpdateRooms(new RoomInfo[0]);
             SpecialFrame.SetNameBet(TextManager.GetString(Game.visibleNames[Model.Game.CurrentTheme]), Game.bets[Model.Game.CurrentTheme]);
-            this.photonComponent.OnReceivedRoomListUpdateEvent += new Action(this.PhotonComponent_OnReceivedRoomListUpdateEvent);
-            this.photonComponent.OnConnectedToMasterEvent += new Action(this.PhotonComponent_OnConnectedToMasterEvent);
+            this.photonComponent.OnReceivedRoomListUpdateEvent += this.PhotonComponent_OnReceivedRoomListUpdateEvent;
+            this.photonComponent.OnConnectedToMasterEvent += this.PhotonComponent_OnConnectedToMasterEvent;
             PhotonNetwork.JoinLobby(Model.Photon.Lobbies[Model.Game.CurrentTheme]);
             updateRooms();
         }
@@ -64,8 +64,8 @@ namespace Loto
             base.OnExit(newState);
             PhotonNetwork.LeaveLobby();
 
-            this.photonComponent.OnReceivedRoomListUpdateEvent -= new Action(this.PhotonComponent_OnReceivedRoomListUpdateEvent);
-            this.photonComponent.OnConnectedToMasterEvent -= new Action(this.PhotonComponent_OnConnectedToMasterEvent);
+            this.photonComponent.OnReceivedRoomListUpdateEvent -= this.PhotonComponent_OnReceivedRoomListUpdateEvent;
+            this.photonComponent.OnConnectedToMasterEvent -= this.PhotonComponent_OnConnectedToMasterEvent;
         }
 
         private void updateRooms()
