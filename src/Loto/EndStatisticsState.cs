@@ -15,10 +15,10 @@ namespace Loto
         public EndStatisticsState()
         {}
 
-        public EndStatisticsState(StatisticsMenuView pauseMenu, System.Action<GameObject, System.Action> slideDownAction,
+        public EndStatisticsState(StatisticsMenuView menu, System.Action<GameObject, System.Action> slideDownAction,
            System.Action<GameObject> slideUpAction, ButtonViewLabel pauseButton)
         {
-            Init(pauseMenu, slideDownAction, slideUpAction, pauseButton);
+            Init(menu, slideDownAction, slideUpAction, pauseButton);
         }
 
         public void Init(StatisticsMenuView menu, System.Action<GameObject, System.Action> slideDownAction,

@@ -46,9 +46,9 @@ namespace Loto
         public event OnStartGameDelegate OnStartGame;
 
 
-        public GameRoomState(GameRoomMenuView pauseMenu, System.Action<GameObject, System.Action> slideDownAction, System.Action<GameObject> slideUpAction, NetworkComponent photonComponent, NetworkCountdownTimerComponent closeTimer, NetworkCountdownTimerComponent toStartTimer)
+        public GameRoomState(GameRoomMenuView menu, System.Action<GameObject, System.Action> slideDownAction, System.Action<GameObject> slideUpAction, NetworkComponent photonComponent, NetworkCountdownTimerComponent closeTimer, NetworkCountdownTimerComponent toStartTimer)
         {
-            Init(pauseMenu, slideDownAction, slideUpAction, photonComponent, closeTimer, toStartTimer);
+            Init(menu, slideDownAction, slideUpAction, photonComponent, closeTimer, toStartTimer);
         }
 
         public void Init(GameRoomMenuView menu, System.Action<GameObject, System.Action> slideDownAction, System.Action<GameObject> slideUpAction, NetworkComponent photonComponent, NetworkCountdownTimerComponent closeTimer, NetworkCountdownTimerComponent toStartTimer)

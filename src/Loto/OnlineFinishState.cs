@@ -8,10 +8,10 @@ namespace Loto
     public class OnlineFinishState : GameMenuState<OnlineFinishMenuView>
     {
         public OnlineFinishState() : base() { }
-        public OnlineFinishState(OnlineFinishMenuView pauseMenu,
+        public OnlineFinishState(OnlineFinishMenuView menu,
             Action<GameObject, Action> slideDownAction, Action<GameObject> slideUpAction) : base()
         {
-            Init(pauseMenu, slideDownAction, slideUpAction);
+            Init(menu, slideDownAction, slideUpAction);
         }
 
         public static string StateName { get { return "OnlineFinishState"; } }
