@@ -202,7 +202,7 @@ namespace Loto
                 return;
             }
 
-            Player localPlayer = photonPlayers[player.UserId];
+            Player changedPlayer = photonPlayers[player.UserId];
    
             foreach (System.Collections.DictionaryEntry entry in properties)
             {
@@ -214,19 +214,19 @@ namespace Loto
                 string key = (string) entry.Key;
                 if (key == Network.Property.Key.Player.condition.ToString("D"))
                 {
-                    if (localPlayer.AvatarView != null)
+                    if (changedPlayer.AvatarView != null)
                     {
-                        localPlayer.AvatarView.SetState((byte)entry.Value, false);
+                        changedPlayer.AvatarView.SetState((byte)entry.Value, false);
                     }
                 }
                 else if (key == Network.Property.Key.Player.winningCondition.ToString("D"))
                 {
-                    if (localPlayer.AvatarView != null)
+                    if (changedPlayer.AvatarView != null)
                     {
-                        localPlayer.AvatarView.SetState((byte)entry.Value, true);
+                        changedPlayer.AvatarView.SetState((byte)entry.Value, true);
                     }
 
-                    winners[(byte) entry.Value] = localPlayer;
+                    winners[(byte) entry.Value] = changedPlayer;
                     if ((byte) entry.Value == Data.Ticket.rows - 1)
                     {
                         callOnGameFinished();
