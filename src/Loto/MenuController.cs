@@ -192,8 +192,8 @@ namespace Loto
 
         private void PhotonComponent_OnJoinedRoomEvent()
         {
-            ExitGames.Client.Photon.Hashtable roomProperties = NetworkComponent.GetFormatTable(new byte[] { 1, 2 },
-                                                                       new object[] { (byte)1, (byte)0 });
+            ExitGames.Client.Photon.Hashtable roomProperties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.load, (byte)Key.Player.ready },
+                                                                       new object[] { (byte)Value.Load.load, (byte)Value.Ready.unready });
             PhotonNetwork.SetPlayerCustomProperties(roomProperties);
             Model.Game.OnlineMode = true;
             ClearAllStates();
@@ -496,8 +496,8 @@ namespace Loto
             }
 
 
-            ExitGames.Client.Photon.Hashtable properties = NetworkComponent.GetFormatTable(new byte[] { 5, 7 },
-                                                                   new object[] { (byte)1, bet });
+            ExitGames.Client.Photon.Hashtable properties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Room.Speed, (byte)Key.Room.bet },
+                                                                   new object[] { (byte)Value.Speed.normal, bet });
             var flag = PhotonNetwork.JoinRandomRoom(properties, 0, MatchmakingMode.FillRoom, Model.Photon.Lobbies[Model.Game.CurrentTheme], string.Empty, null);
             Debug.LogFormat("JOIN {0}", flag);
             if (!flag)
@@ -566,8 +566,8 @@ namespace Loto
                 GoToState(TabbedStoreState.StateName);
                 return;
             }
-            ExitGames.Client.Photon.Hashtable properties = NetworkComponent.GetFormatTable(new byte[] { 1, 5, 7 },
-                                                           new object[] { PhotonNetwork.ServerTimestamp, (byte)1, bet });
+            ExitGames.Client.Photon.Hashtable properties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Room.timeCreate, (byte)Key.Room.Speed, (byte)Key.Room.bet },
+                                                           new object[] { PhotonNetwork.ServerTimestamp, (byte)Value.Speed.normal, bet });
             options = new RoomOptions
             {
                 MaxPlayers = 6,
