@@ -192,9 +192,9 @@ namespace Loto
 
         private void PhotonComponent_OnJoinedRoomEvent()
         {
-            ExitGames.Client.Photon.Hashtable roomProperties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.load, (byte)Key.Player.ready },
+            ExitGames.Client.Photon.Hashtable playerProperties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Player.load, (byte)Key.Player.ready },
                                                                        new object[] { (byte)Value.Load.load, (byte)Value.Ready.unready });
-            PhotonNetwork.SetPlayerCustomProperties(roomProperties);
+            PhotonNetwork.SetPlayerCustomProperties(playerProperties);
             Model.Game.OnlineMode = true;
             ClearAllStates();
             goToGameScene();
