@@ -49,12 +49,12 @@ namespace Loto
 			PhotonNetwork.networkingPeer.TimePingInterval = 4000;
 			PhotonNetwork.networkingPeer.SentCountAllowance = 9;
 			PhotonNetwork.networkingPeer.DisconnectTimeout = 20000;
-			PhotonNetwork.networkingPeer.QuickResendAttempts = (byte) 3;
+			PhotonNetwork.networkingPeer.QuickResendAttempts = 3;
 #else
             PhotonNetwork.networkingPeer.TimePingInterval = 3500;
             PhotonNetwork.networkingPeer.SentCountAllowance = 7;
             PhotonNetwork.networkingPeer.DisconnectTimeout = 10000;
-            PhotonNetwork.networkingPeer.QuickResendAttempts = (byte)1;
+            PhotonNetwork.networkingPeer.QuickResendAttempts = 1;
 #endif
             Application.runInBackground = true;
             Screen.sleepTimeout = SleepTimeout.NeverSleep;

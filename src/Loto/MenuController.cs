@@ -517,7 +517,7 @@ namespace Loto
             {
                 return;
             }
-            int bet = (int)room.CustomProperties[((Loto.Network.Property.Key.Room)Loto.Network.Property.Key.Room.bet).ToString("D")];
+            int bet = (int)room.CustomProperties[Key.Room.bet.ToString("D")];
             int balance = Model.Authorization.Billing.LastResponse.balance;
             if (balance - bet < 0)
             {
@@ -578,8 +578,8 @@ namespace Loto
                 PublishUserId = true,
                 CustomRoomProperties = properties,
                 CustomRoomPropertiesForLobby = new string[] {
-                                                              ((Loto.Network.Property.Key.Room)Loto.Network.Property.Key.Room.Speed).ToString("D")
-                                                            , ((Loto.Network.Property.Key.Room)Loto.Network.Property.Key.Room.bet).ToString("D")
+                                                              Key.Room.Speed.ToString("D")
+                                                            , Key.Room.bet.ToString("D")
                                                             },
             };
             PhotonNetwork.CreateRoom(null, options, Model.Photon.Lobbies[theme]);
