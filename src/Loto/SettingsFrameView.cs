@@ -53,7 +53,7 @@ namespace Loto
 
 		void toggleTickets(bool val)
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnBigTicketsToggle.SafeInvoke(val);
 			
 			toggleTicketsText.text = TextManager.GetString(val ? "*On" : "*Off");
@@ -61,7 +61,7 @@ namespace Loto
 
 		void toggleMusic(bool val)
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 
 			SoundManager.MusicEnabled = val;
 
@@ -77,13 +77,13 @@ namespace Loto
 		void toggleSounds(bool val)
 		{	
 			SoundManager.SoundEnabled = val;
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			toggleSoundsText.text = TextManager.GetString(val ? "*On" : "*Off");
 		}
 
 		void changeToRU()
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			if(TextManager.LoadedLanguage != "Russian") {
 				TextManager.DetranslateAllFoundTexts();
 				TextManager.LoadLanguage("Russian");
@@ -93,7 +93,7 @@ namespace Loto
 
 		void changeToEN()
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			if(TextManager.LoadedLanguage != "English") {
 				TextManager.DetranslateAllFoundTexts();
 				TextManager.LoadLanguage("English");
@@ -103,19 +103,19 @@ namespace Loto
 
 		void changeOrientationToAuto()
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			Model.Screen.Orientation = ScreenOrientation.AutoRotation;
 		}
 
 		void changeOrientationToLandscape()
 		{
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			Model.Screen.Orientation = ScreenOrientation.LandscapeLeft;
 		}
 
 		void changeOrientationToPortrait()
 		{	
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			Model.Screen.Orientation = ScreenOrientation.Portrait;
 		}
 	}

@@ -52,7 +52,7 @@ namespace Loto
 
 		private void playButtonClick() {
 			if(sound) {
-				int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+				SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			}
 			OnPlayPressed.SafeInvoke(savedSettings.Value);
 		}
@@ -60,7 +60,7 @@ namespace Loto
 		void SpeedSelect_OnSelectedChanged(int obj)
 		{
 			if(sound) {
-				int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+				SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			}
 			speedIcon.SetSpeed(obj);
 			speedText.text = string.Format("{0}s", GameSettings.IntervalSpeed[obj]);
@@ -72,7 +72,7 @@ namespace Loto
 		void TicketsSelect_OnSelectedChanged(int obj)
 		{
 			if(sound) {
-				int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+				SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			}
 			ticketsIcon.SetValue(obj);
 			ticketsText.text = GameSettings.IntervalTickets[obj].ToString();
@@ -84,7 +84,7 @@ namespace Loto
 		void PlayerSelect_OnSelectedChanged(int obj)
 		{
 			if(sound) {
-				int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+				SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			}
 			playersIcon.SetValue(obj);
 			playersText.text = GameSettings.IntervalPlayers[obj].ToString();

@@ -19,19 +19,19 @@ namespace Loto
 		}
 
 		private void callOnGoldButtonPressed() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnGoldButtonPressed.SafeInvoke();
 		}
 		private void callOnSilverButtonPressed() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnSilverButtonPressed.SafeInvoke();
 		}
 		private void callOnBonusButtonPressed() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnBonusButtonPressed.SafeInvoke();
 		}
 		private void callOnVIPButtonPressed() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnVIPButtonPressed.SafeInvoke();
 		}
 	}

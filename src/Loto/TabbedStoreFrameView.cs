@@ -41,22 +41,22 @@ namespace Loto
 		}
 
 		private void callOnGoldButtonPressed(int i) {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnGoldButtonPressed.SafeInvoke(i);
 		}
 		private void callOnSilverButtonPressed(int i) {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			OnSilverButtonPressed.SafeInvoke(i);
 		}
 
 		public void ShowGold() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			silverPanel.SetActive(false);
 			goldPanel.SetActive(true);
 		}
 
 		public void ShowSilver() {
-			int id = SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
+			SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.MenuButton);
 			silverPanel.SetActive(true);
 			goldPanel.SetActive(false);
 		}
