@@ -11,7 +11,7 @@ namespace Loto
         {
             SpecialFrame = frame;
 
-            statistics = new PlayerPrefsClass<StatisticsModel>("model.score", new StatisticsModel());
+            statistics = new PlayerPrefsClass<StatisticsModel>(StatisticsModel.PlayerPrefsKey, new StatisticsModel());
 
             frame.SetValues(statistics.Value);
         }
