@@ -123,12 +123,12 @@ namespace Loto
 
             if (listTextures.Count == countFriends)
             {
-                Texture2D[] ttt = new Texture2D[countFriends];
-                listTextures.Values.CopyTo(ttt, 0);
+                Texture2D[] textures = new Texture2D[countFriends];
+                listTextures.Values.CopyTo(textures, 0);
                 atlas = new Texture2D(256, 256);
-                rects = atlas.PackTextures(ttt, 1);
+                rects = atlas.PackTextures(textures, 1);
                 listTextures.Clear();
-                ttt = null;
+                textures = null;
                 SetAvatars();
             }
         }

@@ -95,12 +95,12 @@ namespace Loto
 
             if (listTextures.Count == countFields)
             {
-                Texture2D[] ttt = new Texture2D[countFields];
-                listTextures.Values.CopyTo(ttt, 0);
+                Texture2D[] textures = new Texture2D[countFields];
+                listTextures.Values.CopyTo(textures, 0);
                 atlas = new Texture2D(512, 512);
-                rects = atlas.PackTextures(ttt, 1);
+                rects = atlas.PackTextures(textures, 1);
                 listTextures.Clear();
-                ttt = null;
+                textures = null;
                 SetAvatars();
             }
         }

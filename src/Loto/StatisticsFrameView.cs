@@ -11,9 +11,9 @@ namespace Loto {
 
 		protected override void Init() {
 			base.Init();
-			PlayerPrefsClass<StatisticsModel> d = new PlayerPrefsClass<StatisticsModel>(StatisticsModel.PlayerPrefsKey, new StatisticsModel());
+			PlayerPrefsClass<StatisticsModel> statistics = new PlayerPrefsClass<StatisticsModel>(StatisticsModel.PlayerPrefsKey, new StatisticsModel());
 			
-			SetValues(d.Value);
+			SetValues(statistics.Value);
 		}
 		
 		public void SetValues(StatisticsModel scoreResult) {

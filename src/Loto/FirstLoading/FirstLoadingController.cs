@@ -14,7 +14,7 @@ namespace Loto.FirstLoading
         public Loader loader;
         public Text hint;
 
-        private string[] hintTests = new string[]
+        private string[] hintTexts = new string[]
         {
             "*After purchasing any amount of coins, all ads will be removed",
             "*Play Loto every day to get the maximum daily bonus",
@@ -30,7 +30,7 @@ namespace Loto.FirstLoading
         {
             FirstLoadingState firstLoadingState = new FirstLoadingState();
             this.AddState(firstLoadingState);
-            hint.text = TextManager.GetString(hintTests[UnityEngine.Random.Range(0, hintTests.Length)]);
+            hint.text = TextManager.GetString(hintTexts[UnityEngine.Random.Range(0, hintTexts.Length)]);
             loading_t.gameObject.SetActive(false);
             hints.SetActive(false);
             EnableButtons(false);
