@@ -104,12 +104,11 @@ namespace Loto {
 					// starts at rect.xMin plus ItemsGap, each next one ItemsGap after the
 					// previous, all at the row start's height.
 					int length = i - columnStart + 1;
-					float gap = ItemsGap;
-					items[columnStart].transform.localPosition = new Vector3(gap + rect.xMin + items[columnStart].bounds.extents.x, 
+					items[columnStart].transform.localPosition = new Vector3(ItemsGap + rect.xMin + items[columnStart].bounds.extents.x, 
 						items[columnStart].transform.localPosition.y);
 					for (int j = 1; j < length; j++) {
 						items[columnStart + j].transform.localPosition = new Vector3(items[columnStart + j - 1].transform.localPosition.x + 
-							items[columnStart + j - 1].bounds.extents.x + gap + items[columnStart + j].bounds.extents.x,
+							items[columnStart + j - 1].bounds.extents.x + ItemsGap + items[columnStart + j].bounds.extents.x,
 				 			items[columnStart].transform.localPosition.y);
 					}
 				}
