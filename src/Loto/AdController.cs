@@ -96,7 +96,7 @@ namespace Loto
                 InterstitialAdClosed.Invoke(this, EventArgs.Empty);
         }
 
-        private void AdMediator_AdReady(object arg1, EventArgs arg2)
+        private void AdMediator_AdReady(object sender, EventArgs e)
         {
             if (InterstitialAdLoaded != null)
                 InterstitialAdLoaded.Invoke(this, EventArgs.Empty);

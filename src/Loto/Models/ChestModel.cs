@@ -104,12 +104,12 @@ namespace Loto.Models
 
 		public override bool Load()
 		{
-			bool flag = base.Load();
-			if (flag)
+			bool loaded = base.Load();
+			if (loaded)
 			{
 				this.UpdateChests();
 			}
-			return flag;
+			return loaded;
 		}
 
 		public void UpdateChests()

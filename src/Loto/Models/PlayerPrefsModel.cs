@@ -37,15 +37,15 @@ namespace Loto.Models
 
 		public virtual bool Load()
 		{
-			bool flag = true;
+			bool loaded = true;
 			this.data = SerializableBase<T>.Deserialize(PlayerPrefs.GetString(this.PlayerPrefsKey));
 			if (this.data == null)
 			{
 				this.InitDefault();
 				this.Save();
-				flag = false;
+				loaded = false;
 			}
-			return flag;
+			return loaded;
 		}
 	}
 }

@@ -106,12 +106,12 @@ namespace Loto.Models
 			VkApi.VkApiInstance.Call(r);
 		}
 
-		private void HandleVkJoinGroup(VKRequest arg1)
+		private void HandleVkJoinGroup(VKRequest r)
 		{
-			if (arg1.error != null)
+			if (r.error != null)
 			{
 				if (OnJoinVKGroupError != null)
-					OnJoinVKGroupError(arg1.error);
+					OnJoinVKGroupError(r.error);
 				return;
 			}
 
@@ -218,10 +218,10 @@ namespace Loto.Models
 			Dictionary<string, object> dict = Json.Deserialize(r.response) as Dictionary<string, object>;
 
 			Dictionary<string, object> response = (Dictionary<string, object>)dict["response"];
-			List<VKUser> friends_2 = ((List<object>)response["items"]).Select(VKUser.Deserialize).ToList();
+			List<VKUser> friends = ((List<object>)response["items"]).Select(VKUser.Deserialize).ToList();
 			if (OnGotVKFriends != null)
 			{
-				OnGotVKFriends(friends_2);
+				OnGotVKFriends(friends);
 			}
 		}
 		
