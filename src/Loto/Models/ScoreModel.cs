@@ -120,8 +120,7 @@ namespace Loto.Models
 
         public int GetFinalScore()
         {
-            decimal score = (this.score * GetFactor());
-            return Convert.ToInt32(Math.Round(score));
+            return Convert.ToInt32(Math.Round(score * GetFactor()));
         }
         #endregion
     }

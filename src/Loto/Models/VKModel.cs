@@ -255,8 +255,7 @@ namespace Loto.Models
 			if (userIdTagPos < 0)
 				return string.Empty;
 			int userIdEnd = url.IndexOf('&', userIdTagPos);
-			string user_id_str = url.Substring(userIdTagPos + userIdTag.Length, (userIdEnd < 0 ? url.Length : userIdEnd) - userIdTagPos - userIdTag.Length);
-			return user_id_str;
+			return url.Substring(userIdTagPos + userIdTag.Length, (userIdEnd < 0 ? url.Length : userIdEnd) - userIdTagPos - userIdTag.Length);
 		}
 
 		/// <summary>
