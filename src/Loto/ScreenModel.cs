@@ -32,11 +32,11 @@ namespace Loto
             Screen.orientation = value;
             Screen.autorotateToLandscapeLeft = value == ScreenOrientation.AutoRotation
                      || value == ScreenOrientation.LandscapeLeft
-                     || value == ScreenOrientation.LandscapeLeft
+                     || value == ScreenOrientation.Landscape
                      || value == ScreenOrientation.LandscapeRight;
             Screen.autorotateToLandscapeRight = value == ScreenOrientation.AutoRotation
                      || value == ScreenOrientation.LandscapeLeft
-                     || value == ScreenOrientation.LandscapeLeft
+                     || value == ScreenOrientation.Landscape
                      || value == ScreenOrientation.LandscapeRight;
             Screen.autorotateToPortrait = value == ScreenOrientation.AutoRotation
                 || value == ScreenOrientation.Portrait
