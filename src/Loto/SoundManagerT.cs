@@ -8,7 +8,6 @@ namespace Loto
     public abstract class SoundManager<T> : SoundManager where T : SoundPackage
     {
         private static SoundManager<T> instance;
-        private static int lastSoundId;
 
         [SerializeField]
         private T sounds;
@@ -22,15 +21,6 @@ namespace Loto
         {
             if (manager != null)
                 manager.init();
-        }
-
-        /// <summary>
-        /// Plays the clip through the active manager; returns the id of this play.
-        /// </summary>
-        public static new int PlaySound(AudioClip clip)
-        {
-            SoundManager.PlaySound(clip);
-            return ++lastSoundId;
         }
 
         protected override void init()
