@@ -39,8 +39,8 @@ namespace Loto
 				iTween.RotateBy(this.raySpriteRender.gameObject, hash);
 
 				bonusSpriteRender.transform.localScale = Vector3.one;
-				var bonpsHash = iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1f), "time", 1f, "looptype", iTween.LoopType.pingPong, "easetype", iTween.EaseType.easeInBounce);
-				iTween.ScaleTo(this.bonusSpriteRender.gameObject, bonpsHash);
+				var bonusHash = iTween.Hash("scale", new Vector3(1.2f, 1.2f, 1f), "time", 1f, "looptype", iTween.LoopType.pingPong, "easetype", iTween.EaseType.easeInBounce);
+				iTween.ScaleTo(this.bonusSpriteRender.gameObject, bonusHash);
 			}
 			else
 			{

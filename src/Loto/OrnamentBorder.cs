@@ -71,14 +71,14 @@ namespace Loto
             // Example: Width 10 and a sprite 3 wide give 3.33, rounded to 3 tiles of 3.33 each,
             // scaled by 1.11 and centered at 1.67, 5 and 8.33. Math.Round rounds halves to even,
             // so 2.5 gives 2.
-            int renderesCount = (int) Math.Round(width);
-            float partWidth = Width / renderesCount;
+            int renderersCount = (int) Math.Round(width);
+            float partWidth = Width / renderersCount;
             float startPos = partWidth * 0.5f;
             float scale = partWidth / spriteWidth;
 
             // Drops entries whose objects were destroyed elsewhere, which Unity reports as null.
             renderers = renderers.Where(r => r != null).ToList();
-            for (int i = 0; i < renderesCount; i++) {
+            for (int i = 0; i < renderersCount; i++) {
                 if (i >= renderers.Count)
                 {
                     GameObject rObject = new GameObject(string.Format("border_{0}", i));
@@ -104,11 +104,11 @@ namespace Loto
             }
 
             // Tiles past the needed count are destroyed and then removed from the list.
-            for (int i = renderesCount; i < renderers.Count; i++)
+            for (int i = renderersCount; i < renderers.Count; i++)
             {
                 universalDestroy(renderers[i].gameObject);
             }
-            renderers.RemoveRange(renderesCount, renderers.Count - renderesCount);
+            renderers.RemoveRange(renderersCount, renderers.Count - renderersCount);
 
         }
 
