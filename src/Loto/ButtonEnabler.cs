@@ -19,8 +19,8 @@ namespace Loto
 			Enabled = AdController.Instance.IsRewardedLoaded;
 			if (this.Enabled != this.reallyEnabled)
 				this.setEnable(this.Enabled);
-			AdController.Instance.RewardedAdLoaded += new AdController.RewardedAdLoadedDelegate(Instance_RewardedAdLoaded);
-			AdController.Instance.RewardedFailedToLoad += new AdController.RewardedFailedToLoadDelegate(Instance_RewardedFailedToLoad);
+			AdController.Instance.RewardedAdLoaded += Instance_RewardedAdLoaded;
+			AdController.Instance.RewardedFailedToLoad += Instance_RewardedFailedToLoad;
 		}
 
 		private void Instance_RewardedFailedToLoad(object sender, AdFailedToLoadEventArgs e)
@@ -58,8 +58,8 @@ namespace Loto
 		{
 			if (AdController.NotDestroyed)
 			{
-				AdController.Instance.RewardedAdLoaded -= new AdController.RewardedAdLoadedDelegate(Instance_RewardedAdLoaded);
-				AdController.Instance.RewardedFailedToLoad -= new AdController.RewardedFailedToLoadDelegate(Instance_RewardedFailedToLoad);
+				AdController.Instance.RewardedAdLoaded -= Instance_RewardedAdLoaded;
+				AdController.Instance.RewardedFailedToLoad -= Instance_RewardedFailedToLoad;
 			}
 		}
 	}

@@ -102,14 +102,14 @@ namespace Loto
                 this.ProfilePicture.Sprite = ava;
             });
             this.ProfileButton.Initialization(new System.Action(this.goToProfile));
-            this.InfoBar.OnClick += new Action(this.goToShop);
+            this.InfoBar.OnClick += this.goToShop;
             this.InfoBar.PlayerUpdate(Model.Authorization.Billing.LastResponse.balance, Model.Authorization.Billing.LastResponse.second_balance);
 
-            this.OpenChestMenuView.OnClosed += new System.Action(this.openPendingChests);
-            this.OpenChestMenuView.OnShowNotification += new OpenChestMenu.OnShowNotificationDelegate(this.Notification.Show);
+            this.OpenChestMenuView.OnClosed += this.openPendingChests;
+            this.OpenChestMenuView.OnShowNotification += this.Notification.Show;
             this.initStates();
             this.initPhoton();
-            this.GroupTab.OnExit += new Action(this.GroupTab_OnExit);
+            this.GroupTab.OnExit += this.GroupTab_OnExit;
             Input.multiTouchEnabled = false;
             initBilling();
             orientation = Orientation.Portrait;
@@ -117,10 +117,10 @@ namespace Loto
             orientationManager.ViewportHandler.ForceComputeResolution();
 
             Model_Authorization_Billing_OnInfoUpdate(Model.Authorization.Billing.LastResponse);
-            Model.Authorization.Billing.OnInfoUpdate += new Models.BillingModel.OnInfoUpdateDelegate(Model_Authorization_Billing_OnInfoUpdate);
-            Model.Authorization.Billing.OnLoggedBilling += new Models.BillingModel.OnLoggedBillingDelegate(Model_Authorization_Billing_OnInfoUpdate);
-            Model.Chests.OnPendingChestsUpdate += new System.Action<ChestModel>(Model_Chests_OnPendingChestsUpdate);
-            PhotonComponent.OnJoinedRoomEvent += new System.Action(PhotonComponent_OnJoinedRoomEvent);
+            Model.Authorization.Billing.OnInfoUpdate += Model_Authorization_Billing_OnInfoUpdate;
+            Model.Authorization.Billing.OnLoggedBilling += Model_Authorization_Billing_OnInfoUpdate;
+            Model.Chests.OnPendingChestsUpdate += Model_Chests_OnPendingChestsUpdate;
+            PhotonComponent.OnJoinedRoomEvent += PhotonComponent_OnJoinedRoomEvent;
             AdMobBanner.Instance.ShowBanner();
             for (int i = 0; i < collectionsButtons.Length; i++)
             {
@@ -256,16 +256,16 @@ namespace Loto
 
         private void initPhoton()
         {
-            this.PhotonComponent.OnJoinedLobbyEvent += new System.Action(this.PhotonComponent_OnConnectedToPhotonEvent);
-            this.PhotonComponent.OnConnectedToMasterEvent += new System.Action(this.PhotonComponent_OnConnectedToPhotonEvent);
-            this.PhotonComponent.OnDisconnectedFromPhotonEvent += new System.Action(this.PhotonComponent_OnDisconnectedFromPhotonEvent);
-            this.PhotonComponent.OnJoinedLobbyEvent += new System.Action(this.PhotonComponent_OnJoinedLobbyEvent);
-            this.PhotonComponent.OnReceivedRoomListUpdateEvent += new System.Action(this.PhotonComponent_OnReceivedRoomListUpdateEvent);
-            this.PhotonComponent.OnPhotonJoinRoomFailedEvent += new System.Action<object[]>(this.PhotonComponent_OnPhotonJoinRoomFailedEvent);
-            this.PhotonComponent.OnPhotonCreateRoomFailedEvent += new System.Action<object[]>(this.PhotonComponent_OnPhotonCreateRoomFailedEvent);
-            this.PhotonComponent.OnPhotonRandomJoinFailedEvent += new System.Action<object[]>(this.PhotonComponent_OnRandomJoinedFailed);
-            this.PhotonComponent.OnCreatedRoomEvent += new System.Action(this.PhotonComponent_OnCreatedRoomEvent);
-            this.PhotonComponent.OnConnectedToMasterEvent += new System.Action(this.PhotonComponent_OnConnectedToMasterEvent);
+            this.PhotonComponent.OnJoinedLobbyEvent += this.PhotonComponent_OnConnectedToPhotonEvent;
+            this.PhotonComponent.OnConnectedToMasterEvent += this.PhotonComponent_OnConnectedToPhotonEvent;
+            this.PhotonComponent.OnDisconnectedFromPhotonEvent += this.PhotonComponent_OnDisconnectedFromPhotonEvent;
+            this.PhotonComponent.OnJoinedLobbyEvent += this.PhotonComponent_OnJoinedLobbyEvent;
+            this.PhotonComponent.OnReceivedRoomListUpdateEvent += this.PhotonComponent_OnReceivedRoomListUpdateEvent;
+            this.PhotonComponent.OnPhotonJoinRoomFailedEvent += this.PhotonComponent_OnPhotonJoinRoomFailedEvent;
+            this.PhotonComponent.OnPhotonCreateRoomFailedEvent += this.PhotonComponent_OnPhotonCreateRoomFailedEvent;
+            this.PhotonComponent.OnPhotonRandomJoinFailedEvent += this.PhotonComponent_OnRandomJoinedFailed;
+            this.PhotonComponent.OnCreatedRoomEvent += this.PhotonComponent_OnCreatedRoomEvent;
+            this.PhotonComponent.OnConnectedToMasterEvent += this.PhotonComponent_OnConnectedToMasterEvent;
             if (PhotonNetwork.connectionState != ConnectionState.Connected)
             {
                 PhotonNetwork.ConnectUsingSettings(Application.version);
@@ -312,7 +312,7 @@ namespace Loto
             this.AddMenuState(new ThemeSelectState(this.ThemeSelectFrame, this.Tooltip));
             this.AddMenuState(new SinglePlayerSettingsState(this.SinglePlayerSettingsFrame));
             base.AddMenuState(new AuthorizationState(this.AuthorizationFrame));
-            Model.Chests.OnChestsUpdate += new System.Action<ChestModel>(this.Model_Chests_OnChestsUpdate);
+            Model.Chests.OnChestsUpdate += this.Model_Chests_OnChestsUpdate;
             this.AddMenuState(new CollectionsState(this.CollectionsFrame, this.Tooltip));
             base.AddMenuState(new DailyBonusState(this.DailyBonusFrame, this));
             this.AddMenuState(new FriendsState(this.FriendsFrame));
@@ -398,15 +398,15 @@ namespace Loto
 
         private void State_OnInviteFriend(VKUser obj)
         {
-            Model.Authorization.VK.OnInviteVKFriend += new VKModel.OnInviteVKFriendDelegate(this.Model_Authorization_VK_OnInviteVKFriend);
-            Model.Authorization.VK.OnInviteVKFriendError += new VKModel.OnInviteVKFriendErrorDelegate(this.Model_Authorization_VK_OnInviteVKFriendError);
+            Model.Authorization.VK.OnInviteVKFriend += this.Model_Authorization_VK_OnInviteVKFriend;
+            Model.Authorization.VK.OnInviteVKFriendError += this.Model_Authorization_VK_OnInviteVKFriendError;
             Model.Authorization.VK.Invite(obj, TextManager.GetString("*LetsPlayLoto!"));
         }
         
         private void Model_Authorization_VK_OnInviteVKFriend(VKRequest r)
         {
-            Model.Authorization.VK.OnInviteVKFriend -= new VKModel.OnInviteVKFriendDelegate(this.Model_Authorization_VK_OnInviteVKFriend);
-            Model.Authorization.VK.OnInviteVKFriendError -= new VKModel.OnInviteVKFriendErrorDelegate(this.Model_Authorization_VK_OnInviteVKFriendError);
+            Model.Authorization.VK.OnInviteVKFriend -= this.Model_Authorization_VK_OnInviteVKFriend;
+            Model.Authorization.VK.OnInviteVKFriendError -= this.Model_Authorization_VK_OnInviteVKFriendError;
             SoundManager<MenuSoundPackage>.PlaySound(SoundManager<MenuSoundPackage>.Sounds.Success);
             Debug.Log(r.response);
             Debug.Log(r.url);
@@ -416,54 +416,54 @@ namespace Loto
 
         private void Model_Authorization_VK_OnInviteVKFriendError(Error error)
         {
-            Model.Authorization.VK.OnInviteVKFriend -= new VKModel.OnInviteVKFriendDelegate(this.Model_Authorization_VK_OnInviteVKFriend);
-            Model.Authorization.VK.OnInviteVKFriendError -= new VKModel.OnInviteVKFriendErrorDelegate(this.Model_Authorization_VK_OnInviteVKFriendError);
+            Model.Authorization.VK.OnInviteVKFriend -= this.Model_Authorization_VK_OnInviteVKFriend;
+            Model.Authorization.VK.OnInviteVKFriendError -= this.Model_Authorization_VK_OnInviteVKFriendError;
         }
 
         
         protected void AddMenuState(FriendsState state)
         {
-            state.OnInviteFriend += new System.Action<VKUser>(this.State_OnInviteFriend);
+            state.OnInviteFriend += this.State_OnInviteFriend;
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState(ThemeSelectState state)
         {
-            state.OnMultiplayerStart += new System.Action(this.joinOrCreateRoom);
+            state.OnMultiplayerStart += this.joinOrCreateRoom;
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState(TabbedStoreState state)
         {
-            state.OnRestorePurchases += new System.Action(this.State_OnRestorePurchases);
-            state.OnBuyGold += new System.Action<int>(this.State_OnBuyGold);
-            state.OnBuySilver += new System.Action<int>(this.State_OnBuySilver);
+            state.OnRestorePurchases += this.State_OnRestorePurchases;
+            state.OnBuyGold += this.State_OnBuyGold;
+            state.OnBuySilver += this.State_OnBuySilver;
 
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState<T>(StoreState<T> state) where T : StoreFrameView
         {
-            state.OnRestorePurchases += new System.Action(this.State_OnRestorePurchases);
+            state.OnRestorePurchases += this.State_OnRestorePurchases;
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState(MultiplayerRoomsState state)
         {
-            state.OnCreateMultiplayerGame += new MultiplayerRoomsState.OnCreateMultiplayerGameDelegate(this.MultiplayerRoomsState_OnCreateMultiplayerGame);
-            state.OnJoinRoom += new MultiplayerRoomsState.OnJoinRoomDelegate(this.MultiplayerRoomsState_OnJoinRoom);
+            state.OnCreateMultiplayerGame += this.MultiplayerRoomsState_OnCreateMultiplayerGame;
+            state.OnJoinRoom += this.MultiplayerRoomsState_OnJoinRoom;
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState(SinglePlayerSettingsState state)
         {
-            state.OnStartSingleGame += new System.Action<GameSettings>(this.SinglePlayerSettingsState_OnStartSingleGame);
+            state.OnStartSingleGame += this.SinglePlayerSettingsState_OnStartSingleGame;
             this.addMenuStateFinal(state);
         }
 
         protected void AddMenuState(CollectionsState state)
         {
-            state.OnOpenChest += new System.Action<Loto.Models.Chest>(this.OpenChestMenuView.Initialization);
+            state.OnOpenChest += this.OpenChestMenuView.Initialization;
             this.addMenuStateFinal(state);
         }
 
@@ -601,10 +601,10 @@ namespace Loto
         protected override void ClearAllStates()
         {
             base.ClearAllStates();
-            Model.Chests.OnChestsUpdate -= new System.Action<ChestModel>(this.Model_Chests_OnChestsUpdate);
-            Model.Authorization.Billing.OnInfoUpdate -= new Models.BillingModel.OnInfoUpdateDelegate(this.Model_Authorization_Billing_OnInfoUpdate);
-            Model.Authorization.Billing.OnLoggedBilling -= new Models.BillingModel.OnLoggedBillingDelegate(this.Model_Authorization_Billing_OnInfoUpdate);
-            Model.Chests.OnPendingChestsUpdate -= new System.Action<ChestModel>(this.Model_Chests_OnPendingChestsUpdate);
+            Model.Chests.OnChestsUpdate -= this.Model_Chests_OnChestsUpdate;
+            Model.Authorization.Billing.OnInfoUpdate -= this.Model_Authorization_Billing_OnInfoUpdate;
+            Model.Authorization.Billing.OnLoggedBilling -= this.Model_Authorization_Billing_OnInfoUpdate;
+            Model.Chests.OnPendingChestsUpdate -= this.Model_Chests_OnPendingChestsUpdate;
             SoundManager<MenuSoundPackage>.StopMusic();
         }
     }

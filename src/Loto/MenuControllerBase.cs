@@ -22,7 +22,7 @@ namespace Loto
         {
             base.Init();
             framesToStates = new Dictionary<int, Dictionary<int, string>>();
-            GroupTab.OnEnteredFrame += new GroupTabView.OnEnteredFrameDelegate(GoToFrame);
+            GroupTab.OnEnteredFrame += GoToFrame;
         }
 
         protected virtual void AddMenuState(MenuState state)
@@ -37,8 +37,8 @@ namespace Loto
                 framesToStates.Add(state.Frame.TabIndex, new Dictionary<int, string>());
             }
             framesToStates[state.Frame.TabIndex][state.Frame.Index] = state.Name;
-            state.OnShowNotification += new MenuState.OnShowNotificationDelegate(this.Notification.Show);
-            state.OnGoToState += new State.OnGoToStateDelegate(this.GoToState);
+            state.OnShowNotification += this.Notification.Show;
+            state.OnGoToState += this.GoToState;
             base.AddState(state);
         }
 
