@@ -498,9 +498,9 @@ namespace Loto
 
             ExitGames.Client.Photon.Hashtable properties = NetworkComponent.GetFormatTable(new byte[] { (byte)Key.Room.Speed, (byte)Key.Room.bet },
                                                                    new object[] { (byte)Value.Speed.normal, bet });
-            var flag = PhotonNetwork.JoinRandomRoom(properties, 0, MatchmakingMode.FillRoom, Model.Photon.Lobbies[Model.Game.CurrentTheme], string.Empty, null);
-            Debug.LogFormat("JOIN {0}", flag);
-            if (!flag)
+            var joining = PhotonNetwork.JoinRandomRoom(properties, 0, MatchmakingMode.FillRoom, Model.Photon.Lobbies[Model.Game.CurrentTheme], string.Empty, null);
+            Debug.LogFormat("JOIN {0}", joining);
+            if (!joining)
             {
                 Debug.Log("COULDN'T JOIN RANDOM");
                 MultiplayerRoomsState_OnCreateMultiplayerGame(Model.Game.CurrentTheme);
