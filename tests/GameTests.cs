@@ -341,6 +341,54 @@ namespace Loto.Tests
             }
         }
 
+        [Fact]
+        public void AGameTheTimerEndedFinishesOnceThoughAPlayerFillsItsTicketAfterwards()
+        {
+            string folder = Engine.DataFolder;
+            float step = Engine.FixedStep;
+            Engine.DataFolder = Harness.NewData();
+            Engine.FixedStep = 0.5f;
+            try
+            {
+                // The game scene as the player builds it, a single game.
+                Model.Game.OnlineMode = false;
+                global::Player.Scenes.Register();
+                Engine.LoadScene(Loto.Data.Game.sceneNames[0]);
+                Engine.Step();
+                var controller = UnityEngine.Object.FindObjectOfType<GameController>();
+                var game = Field<LocalGameState>(controller, "game");
+                int finished = 0;
+                Player[] winners = null;
+                game.OnGameFinished += w => { finished++; winners = w; };
+                var rowChecked = typeof(Player).GetMethod("CallOnRowChecked", BindingFlags.Instance | BindingFlags.NonPublic);
+                int firstRows = Model.Game.Statistics.Value.totalConditionFirstCount[0];
+
+                // The human fills a row first; the timer ends the game after the next keg with no ticket full.
+                rowChecked.Invoke(game.Player, new object[] { 1, 0 });
+                var timer = (TimerView)game.MainTimer;
+                timer.Play(timer.StepDuration, timer.CurrentStep + 1);
+                for (int i = 0; i < 100 && game.CurrentStage != GameState.GameStage.Finished; i++)
+                {
+                    Engine.Step();
+                }
+                Assert.Equal(1, finished);
+                Assert.Equal(EndStatisticsState.StateName, controller.CurrentStateName);
+
+                // A computer player's late marks fill its ticket: no winner, no second end, statistics counted once.
+                var computer = game.Players.First(p => p != game.Player);
+                rowChecked.Invoke(computer, new object[] { 3, 0 });
+                Engine.Step();
+                Assert.Equal(1, finished);
+                Assert.Equal(new Player[] { game.Player, null, null }, winners);
+                Assert.Equal(firstRows + 1, Model.Game.Statistics.Value.totalConditionFirstCount[0]);
+            }
+            finally
+            {
+                Engine.DataFolder = folder;
+                Engine.FixedStep = step;
+            }
+        }
+
         // Frames for that long in real time (the timers measure real time).
         static void RunFor(int milliseconds)
         {

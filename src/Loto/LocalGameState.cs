@@ -45,15 +45,16 @@ namespace Loto
 
         private void PlayerRowChecked(Player sender, int rowNumber, int ticketNumber)
         {
-            sender.AvatarView.SetState(rowNumber - 1, rowNumber > maximumRowChecked);
+            bool first = rowNumber > maximumRowChecked && CurrentStage != GameStage.Finished;
+            sender.AvatarView.SetState(rowNumber - 1, first);
             if (sender == player)
             {
                 int addScore = Model.Game.CurrentScore.AddRowChecked(rowNumber);
-                if (rowNumber > maximumRowChecked)
+                if (first)
                     addScore = Model.Game.CurrentScore.AddFirstRowChecked(rowNumber);
                 coinsPanel.UpdateScore(addScore, true);
             }
-            if (rowNumber > maximumRowChecked)
+            if (first)
             {
                 maximumRowChecked = rowNumber;
                 winners[rowNumber - 1] = sender;
